@@ -32,7 +32,7 @@ public class ClickerManager : MMSingleton<ClickerManager>
     public void Init()
     {
 
-        ShopDatas dats = MMPersistentSingleton<SaveDataManager>.Instance.GetShopData();
+        ShopSaveData dats = MMPersistentSingleton<SaveDataManager>.Instance.GetShopData();
 
         ClickerDatas data = MMPersistentSingleton<ClickerDatas>.Instance;
         isInitialized = true;

@@ -159,6 +159,7 @@ public class Fish : MonoBehaviour
                 if (eatTime >= eatTimeMax)
                 {
                     targetClickerObject.SuccessObject(Power, true);
+                    MMSingleton<TutorialManager>.Instance.CheckTutorial((int)TutorialData.Category.feed);
                     eatTime = 0.0f;
                     MMSingleton<AquariumGameManager>.Instance.PlayPointGetUi(transform.position, Power);
 

@@ -262,7 +262,7 @@ public class ShopManager : MMSingleton<ShopManager>
         {
             if (currentProductObject.category == 1)
             {
-                AquariumObjectData objectData = MMPersistentSingleton<AquariumObjectDatas>.Instance.GetData(shopData.Id);
+                AquariumObjData objectData = MMPersistentSingleton<AquariumObjectDatas>.Instance.GetData(shopData.Id);
             }
         }
         displayObject.SetActive(true);
