@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using DG.Tweening;
 using MoreMountains.Tools;
 using TMPro;
-using Unity.Netcode;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
@@ -10,7 +9,7 @@ using static SceneKit;
 
 // Unity's part for the "Main" scene: its GameObjects, their serialized fields and the data assets
 // they reference, in their plainest form. Materials, sprites and clips are blank placeholders.
-public static class MainScene
+public static partial class MainScene
 {
     public const int ClickLayer = 18;
     public const int SoilLayer = 8;
@@ -178,7 +177,11 @@ public static class MainScene
         soil.AddComponent<MeshFilter>().sharedMesh = mesh;
         soil.AddComponent<MeshCollider>().sharedMesh = mesh;
         soil.AddComponent<MeshRenderer>().sharedMaterial = Mat("Sand");
-        soil.AddComponent<MeshEdit>();
+        MeshEdit edit = soil.AddComponent<MeshEdit>();
+        // Brush and height fitted to this 1 x 0.6 tank, as the inspector fits them to the real one.
+        edit.editDistance = 0.2f;
+        edit.editPower = 0.05f;
+        edit.editMax = 0.15f;
 
         wall = Make("Wall", tank);
         wall.transform.localPosition = new Vector3(0, 0, 0.32f);
@@ -214,6 +217,8 @@ public static class MainScene
     {
         Make<EventSystem>("EventSystem");
         canvas = Make<Canvas>("Canvas").transform;
+        canvas.gameObject.AddComponent<RectTransform>();
+        canvas = canvas.GetComponent<RectTransform>();
         canvas.gameObject.AddComponent<CanvasGroup>();
         canvas.gameObject.AddComponent<ScreenshotHandler>().uiCanvas = canvas.GetComponent<Canvas>();
 
@@ -236,6 +241,7 @@ public static class MainScene
         product.levelText.transform.SetParent(product.levelObj.transform, false);
         Wire(Make<ShopManager>("Shop", canvas)).baseProductObj = product;
         product.transform.SetParent(Make("ProductList", canvas.Find("Shop")).transform, false);
+        ShopButtons(ShopManager.Instance, product);
 
         InventoryObject entry = Wire(Make<InventoryObject>("InventoryEntry", canvas));
         InventoryManager inventory = Make<InventoryManager>("Inventory", canvas);
@@ -259,6 +265,8 @@ public static class MainScene
 
         ScreenMenu menu = Wire(Make<ScreenMenu>("ScreenMenu", canvas), 3);
         menu.parent = canvas.GetComponent<CanvasGroup>();
+        Make<Button>("BackPinP", menu.PinPTipsObj.transform).onClick.AddListener(menu.BackPinP);
+        Make<Button>("EndPinP", menu.PinPTipsObj.transform).onClick.AddListener(menu.EndPinP);
         foreach (Slider s in new[] { menu.R, menu.G, menu.B, menu.Intensity, menu.WallR, menu.WallG, menu.WallB })
         {
             s.SetValueWithoutNotify(1f);
@@ -271,6 +279,7 @@ public static class MainScene
         SettingUiManager setting = Make<SettingUiManager>("Setting", canvas);
         setting.Resolutions = new List<Vector2> { new Vector2(1920, 1080), new Vector2(1280, 720) };
         Wire(setting, 2).SettingWindow.SetActive(false);
+        SaveButtons(menu, setting, inventory);
         Make<CatchObjUI>("CatchObjUI", canvas);
         game.StartLogo = Make("StartLogo", canvas);
         game.LogoAnimation = Logo("Logo1");
@@ -278,6 +287,7 @@ public static class MainScene
         game.LogoAnimation3 = Logo("Logo3");
         game.pointUI = Make<TextMeshProUGUI>("Points", canvas);
         Wire(game);
+        Parts();
     }
 
     static void Managers()
@@ -316,7 +326,14 @@ public static class MainScene
         lighting.MainLight = mainLight;
         lighting.LightCurve = new AnimationCurve(new Keyframe(0, 0.2f), new Keyframe(0.5f, 1f), new Keyframe(1, 0.2f));
         lighting.LightColorGradient = Sky();
+        Set(lighting, "lightDatas", new List<RealTimeLightingManager.RealTimeLightData>
+        {
+            new RealTimeLightingManager.RealTimeLightData { targetLight = Make<Light>("RoomLight"), LightCurve = new AnimationCurve(new Keyframe(0, 1f), new Keyframe(1, 0f)), LightColorGradient = Sky() }
+        });
         Wire(lighting);
+        lighting.DebugHourSlider.maxValue = 23;
+        lighting.DebugMinuteSlider.maxValue = lighting.DebugSecondSlider.maxValue = 59;
+        Make<Toggle>("DebugToggle", lighting.transform).onValueChanged.AddListener(lighting.SetDebug);
 
         game = Make<AquariumGameManager>("AquariumGameManager", root);
         foreach (string name in new[] { "cameraCursor", "rotateCursor", "moveCursor", "foodCursor" })
@@ -335,10 +352,5 @@ public static class MainScene
         logo.gameObject.AddComponent<CanvasGroup>();
         logo.autoKill = false;
         return logo;
-    }
-
-    static void Network()
-    {
-        Make<NetworkManager>("NetworkManager");
     }
 }

@@ -26,7 +26,7 @@ public class RagdollController : MonoBehaviour
         SetRagdoll(false);
     }
 
-    private	bool	rEnabled;
+    private	bool	rEnabled = true;
     // ragdollの有効無効を切り替える関数
     public void SetRagdoll(bool isEnabled)
     {

@@ -202,7 +202,8 @@ public class AquariumSaveData{
             list.aquariumMachoSaveDatas.Add(new AquariumMachoSaveData(){
                 id = fish.data.Id,
                 exp = fish.exp,
-                uniqueId = GenerateGUID(1, fish.guid)
+                uniqueId = GenerateGUID(1, fish.guid),
+                name = fish.Name,
             });
         }
         temporarySetData.MachoIds = JsonUtility.ToJson(list);

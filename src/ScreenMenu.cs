@@ -594,11 +594,11 @@ public class ScreenMenu : MMSingleton<ScreenMenu>
             return;
         }
 
-        if(data.Count <= id)
+        if(!data.Exists(a => a.id == id))
         {
             return;
         }
-        MessageWindow.Play(string.Format(MMSingleton<AquariumGameManager>.Instance.baseMessageWindow.LoadAquariumMessageText, data[id].CustomName), () =>
+        MessageWindow.Play(string.Format(MMSingleton<AquariumGameManager>.Instance.baseMessageWindow.LoadAquariumMessageText, data.Find(a => a.id == id).CustomName), () =>
         {
             MMPersistentSingleton<SaveDataManager>.Instance.GetCurrentDataToTemporary(id);
             MMSingleton<AquariumGameManager>.Instance.Load();

@@ -414,7 +414,7 @@ public class ShopManager : MMSingleton<ShopManager>
                     level = fishLevelData.Level + 1;
                 }
                 System.Numerics.BigInteger price = BigInteger.Parse(shopData.Price);
-                if (level > 1)
+                if (level > 0)
                 {
                     int pow = (int)(System.MathF.Pow(shopData.CalcValue * (level + 1), shopData.CalcPow) * 100);
                     BigInteger add = price * pow;
@@ -429,6 +429,7 @@ public class ShopManager : MMSingleton<ShopManager>
                 MMPersistentSingleton<SaveDataManager>.Instance.LevelUpFish(fishData.Id, level);
                 productObject.SetData(shopData);
                 MMSingleton<FishContainer>.Instance.RefreshData();
+                MMSingleton<ClickerManager>.Instance.SetPower(MMSingleton<FishContainer>.Instance.GetTotalAutoPower());
                 shopSaveData.ShopProductGetDataList.AddData(shopData.Id);
                 MMPersistentSingleton<SaveDataManager>.Instance.GetAchievementDatas().SetSteamAchievement(SimpleSteamManager.StatsName.fish_up, MMPersistentSingleton<SaveDataManager>.Instance.GetShopData().GetAllLevel());
             }

@@ -179,19 +179,26 @@ namespace UnityEngine
 
     public class Mesh : Object
     {
-        public Vector3[] vertices = new Vector3[0];
+        Vector3[] verts = new Vector3[0];
         public int[] triangles = new int[0];
+
+        // Unity hands out and takes in copies of the vertex array.
+        public Vector3[] vertices
+        {
+            get => (Vector3[])verts.Clone();
+            set => verts = (Vector3[])value.Clone();
+        }
 
         public Bounds bounds
         {
             get
             {
-                if (vertices.Length == 0)
+                if (verts.Length == 0)
                 {
                     return new Bounds();
                 }
-                Bounds b = new Bounds(vertices[0], Vector3.zero);
-                foreach (Vector3 v in vertices)
+                Bounds b = new Bounds(verts[0], Vector3.zero);
+                foreach (Vector3 v in verts)
                 {
                     b.Encapsulate(v);
                 }
@@ -214,7 +221,7 @@ namespace UnityEngine
             {
                 if (sharedMesh != null && !sharedMesh.name.EndsWith(" Instance"))
                 {
-                    sharedMesh = new Mesh { name = sharedMesh.name + " Instance", vertices = (Vector3[])sharedMesh.vertices.Clone(), triangles = (int[])sharedMesh.triangles.Clone() };
+                    sharedMesh = new Mesh { name = sharedMesh.name + " Instance", vertices = sharedMesh.vertices, triangles = (int[])sharedMesh.triangles.Clone() };
                 }
                 return sharedMesh;
             }

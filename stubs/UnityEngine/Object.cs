@@ -10,7 +10,7 @@ namespace UnityEngine
     public class Object
     {
         [NonSerialized] internal bool destroyed;
-        [NonSerialized] string objectName;
+        [NonSerialized] string objectName = "";
         [NonSerialized] readonly int instanceId = ++lastId;
         static int lastId;
 

@@ -415,6 +415,9 @@ namespace UnityEngine
             Time.Advance(-Time.time);
             Time.deltaTime = 0;
             Input.Clear();
+            Screen.SetResolution(1920, 1080, false);
+            Application.targetFrameRate = -1;
+            Application.ClearQuit();
             Resetting?.Invoke();
         }
     }
