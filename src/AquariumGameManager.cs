@@ -364,7 +364,7 @@ public static class BigIntegerExtensions
         else
         {
             base1000Length = 1;
-            suffix = $" * 10^{numberOfDigits}";
+            suffix = $" * 10^{numberOfDigits - 1}";
         }
 
 

@@ -68,6 +68,15 @@ public class FeedingTests : SceneTest
     }
 
     [Fact]
+    public void PointsShortenWithTheirSiPrefixUpToQThenAPowerOfTen()
+    {
+        Assert.Equal("12.34k", new BigInteger(12345).ToSiPrefixString());
+        Assert.Equal("-123.45k", new BigInteger(-123456).ToSiPrefixString());
+        Assert.Equal("999.99Q", (BigInteger.Pow(10, 33) - 1).ToSiPrefixString());
+        Assert.Equal("1.23 * 10^33", (BigInteger.Pow(10, 31) * 123).ToSiPrefixString());
+    }
+
+    [Fact]
     public void UnlockedAutoClickKeepsDroppingFoodAtTheLastClickUntilToggledOff()
     {
         StartSaved(() =>

@@ -81,8 +81,7 @@ public class SaveTests : SceneTest
         Menu.FileNameEditWindow.transform.Find("Ok").GetComponent<Button>().onClick.Invoke();
         Assert.Equal("Reef", Menu.SaveDataNameListLegacy[1].text);
 
-        // The soil stays: the stand-in's Mesh.vertices hands out the mesh's own array, which the slot shares.
-        Tank("Nemo", 0.1f, 1, 1f);
+        Tank("Nemo", -0.1f, 1, 1f);
         Slot(1, "Load").onClick.Invoke();
         Yes("Load Reef?");
         Run(0.1f);
