@@ -15,6 +15,8 @@ public abstract class SceneTest : IDisposable
     protected SceneTest()
     {
         StubRuntime.Reset();
+        // Fish start at random places: the same ones every run.
+        UnityEngine.Random.InitState(8);
         Application.StubSetPaths(Path.Combine(Folder, "persistent"), Path.Combine(Folder, "data"));
         MainScene.Register();
     }

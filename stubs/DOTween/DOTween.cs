@@ -255,13 +255,6 @@ namespace DG.Tweening
             }
         }
 
-        public void DOPlay()
-        {
-            var t = Create();
-            t.backwards = false;
-            t.playing = true;
-        }
-
         public void DOPlayBackwards()
         {
             if (tween != null && tween.active)
@@ -269,11 +262,6 @@ namespace DG.Tweening
                 tween.backwards = true;
                 tween.playing = true;
             }
-        }
-
-        public void DORestart()
-        {
-            Create().Restart();
         }
 
         public void DOComplete()

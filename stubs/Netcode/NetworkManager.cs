@@ -133,15 +133,6 @@ namespace Unity.Netcode
     {
         public bool IsSpawned { get; private set; }
 
-        public void Spawn()
-        {
-            if (NetworkManager.Singleton == null || !NetworkManager.Singleton.IsServer)
-            {
-                throw new InvalidOperationException("Only a running server can spawn");
-            }
-            SetSpawned(true);
-        }
-
         internal void SetSpawned(bool spawned)
         {
             if (IsSpawned == spawned)

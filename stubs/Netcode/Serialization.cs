@@ -134,12 +134,6 @@ namespace Unity.Netcode
             WriteValueSafe((ushort)text.Length);
             Write(text);
         }
-
-        public void WriteNetworkSerializable<T>(in T value) where T : INetworkSerializable
-        {
-            T copy = value;
-            copy.NetworkSerialize(new BufferSerializer<BufferSerializerWriter>(new BufferSerializerWriter(this)));
-        }
     }
 
     public sealed class FastBufferReader
@@ -173,12 +167,6 @@ namespace Unity.Netcode
         {
             ReadValueSafe(out ushort length);
             value = new FixedString64Bytes(Encoding.UTF8.GetString(Read(length)));
-        }
-
-        public void ReadNetworkSerializable<T>(out T value) where T : INetworkSerializable, new()
-        {
-            value = new T();
-            value.NetworkSerialize(new BufferSerializer<BufferSerializerReader>(new BufferSerializerReader(this)));
         }
     }
 }

@@ -132,9 +132,4 @@ namespace UnityEngine.UI
     {
         protected override bool vertical => false;
     }
-
-    public class VerticalLayoutGroup : HorizontalOrVerticalLayoutGroup
-    {
-        protected override bool vertical => true;
-    }
 }

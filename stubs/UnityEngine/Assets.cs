@@ -39,7 +39,6 @@ namespace UnityEngine
         }
 
         public Color GetPixel(int x, int y) => pixels[y * width + x];
-        public void SetPixel(int x, int y, Color c) { pixels[y * width + x] = c; }
 
         // No renderer: what is read from the screen is blank.
         public void ReadPixels(Rect source, int destX, int destY) { }
@@ -205,9 +204,6 @@ namespace UnityEngine
                 return b;
             }
         }
-
-        public void RecalculateNormals() { }
-        public void RecalculateBounds() { }
     }
 
     public class MeshFilter : Component
@@ -274,13 +270,6 @@ namespace UnityEngine
 
     public class SkinnedMeshRenderer : Renderer
     {
-    }
-
-    public enum LightType
-    {
-        Spot = 0,
-        Directional = 1,
-        Point = 2
     }
 
     public class Light : Behaviour

@@ -104,8 +104,6 @@ namespace UnityEngine
         public bool TryGetComponent<T>(out T component) => tf.TryGetComponent(out component);
 
         public static GameObject Find(string name) => StubRuntime.SceneObjects().FirstOrDefault(g => g.activeInHierarchy && g.name == name);
-        public static GameObject FindWithTag(string tag) => StubRuntime.SceneObjects().FirstOrDefault(g => g.activeInHierarchy && g.tag == tag);
-        public static GameObject[] FindGameObjectsWithTag(string tag) => StubRuntime.SceneObjects().Where(g => g.activeInHierarchy && g.tag == tag).ToArray();
     }
 
     public class Component : Object
@@ -310,7 +308,5 @@ namespace UnityEngine
             yield return new WaitForSeconds(time);
             StubRuntime.FindMethod(GetType(), methodName).Invoke(this, null);
         }
-
-        public static void print(object message) => Debug.Log(message);
     }
 }

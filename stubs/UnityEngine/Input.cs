@@ -62,12 +62,10 @@ namespace UnityEngine
         public static Vector2 mouseScrollDelta { get; private set; }
         public static bool GetKey(KeyCode key) => keys.Contains(key);
         public static bool GetKeyDown(KeyCode key) => keys.Contains(key) && !lastKeys.Contains(key);
-        public static bool GetKeyUp(KeyCode key) => !keys.Contains(key) && lastKeys.Contains(key);
         public static bool GetMouseButton(int b) => mouse[b];
         public static bool GetMouseButtonDown(int b) => mouse[b] && !lastMouse[b];
         public static bool GetMouseButtonUp(int b) => !mouse[b] && lastMouse[b];
         public static float GetAxis(string name) => axes.TryGetValue(name, out float v) ? v : 0f;
-        public static float GetAxisRaw(string name) => Math.Sign(GetAxis(name));
         public static bool anyKey => keys.Count > 0 || mouse.Any(m => m);
         public static bool anyKeyDown => keys.Except(lastKeys).Any() || Enumerable.Range(0, 3).Any(GetMouseButtonDown);
     }
@@ -77,10 +75,6 @@ namespace UnityEngine
         public static float deltaTime { get; internal set; }
         public static float unscaledDeltaTime => deltaTime;
         public static float time { get; private set; }
-        public static float unscaledTime => time;
-        public static float realtimeSinceStartup => time;
-        public static float timeScale = 1f;
-        public static int frameCount => StubRuntime.Frame;
 
         internal static void Advance(float dt)
         {
@@ -173,7 +167,6 @@ namespace UnityEngine
         public static string dataPath => data;
         public static RuntimePlatform platform => RuntimePlatform.LinuxPlayer;
         public static int targetFrameRate = -1;
-        public static bool isPlaying => true;
         public static string OpenedURL { get; private set; }
         public static bool QuitRequested { get; private set; }
 
@@ -209,7 +202,5 @@ namespace UnityEngine
         public static void LogWarning(object message) => Write("Warning: ", message);
         public static void LogError(object message) => Write("Error: ", message);
         public static void LogException(Exception e) => Write("Exception: ", e);
-        public static void DrawRay(Vector3 start, Vector3 dir, Color color) { }
-        public static void DrawLine(Vector3 start, Vector3 end, Color color) { }
     }
 }

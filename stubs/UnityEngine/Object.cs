@@ -20,8 +20,6 @@ namespace UnityEngine
             set => objectName = value;
         }
 
-        public int GetInstanceID() => instanceId;
-
         static bool IsNull(Object o) => o is null || o.destroyed;
         public static bool operator ==(Object a, Object b) => IsNull(a) ? IsNull(b) : !IsNull(b) && ReferenceEquals(a, b);
         public static bool operator !=(Object a, Object b) => !(a == b);
@@ -32,7 +30,6 @@ namespace UnityEngine
 
         public static void Destroy(Object obj) => StubRuntime.Destroy(obj, 0f);
         public static void Destroy(Object obj, float t) => StubRuntime.Destroy(obj, t);
-        public static void DestroyImmediate(Object obj) => StubRuntime.DestroyNow(obj);
 
         public static void DontDestroyOnLoad(Object obj)
         {

@@ -8,7 +8,6 @@ namespace UnityEngine
     public class Collider : Component
     {
         public bool enabled = true;
-        public bool isTrigger;
 
         internal virtual Bounds LocalBounds => new Bounds(Vector3.zero, Vector3.one);
 
@@ -127,7 +126,6 @@ namespace UnityEngine
     public class Rigidbody : Component
     {
         public bool isKinematic;
-        public bool useGravity = true;
         public void AddForce(Vector3 force, ForceMode mode) { }
     }
 
