@@ -11,21 +11,7 @@ namespace MoreMountains.Tools
 
         public static T Current => Instance;
 
-        public static T Instance
-        {
-            get
-            {
-                if (_instance == null)
-                {
-                    _instance = FindObjectOfType<T>();
-                    if (_instance == null)
-                    {
-                        _instance = new GameObject(typeof(T).Name + "_AutoCreated").AddComponent<T>();
-                    }
-                }
-                return _instance;
-            }
-        }
+        public static T Instance => _instance = SingletonLookup.Find(_instance);
 
         protected virtual void Awake()
         {
@@ -37,21 +23,7 @@ namespace MoreMountains.Tools
     {
         protected static T _instance;
 
-        public static T Instance
-        {
-            get
-            {
-                if (_instance == null)
-                {
-                    _instance = FindObjectOfType<T>();
-                    if (_instance == null)
-                    {
-                        _instance = new GameObject(typeof(T).Name + "_AutoCreated").AddComponent<T>();
-                    }
-                }
-                return _instance;
-            }
-        }
+        public static T Instance => _instance = SingletonLookup.Find(_instance);
 
         protected virtual void Awake()
         {
@@ -65,6 +37,19 @@ namespace MoreMountains.Tools
                 return;
             }
             DontDestroyOnLoad(gameObject);
+        }
+    }
+
+    static class SingletonLookup
+    {
+        // The one already known, else the scene's one, else a new one.
+        internal static T Find<T>(T known) where T : Component
+        {
+            if (known == null)
+            {
+                known = Object.FindObjectOfType<T>();
+            }
+            return known != null ? known : new GameObject(typeof(T).Name + "_AutoCreated").AddComponent<T>();
         }
     }
 }
