@@ -114,14 +114,6 @@ namespace DG.Tweening
             }
         }
 
-        internal void Restart()
-        {
-            backwards = false;
-            waited = 0;
-            Goto(0);
-            playing = true;
-        }
-
         internal void Kill()
         {
             active = false;

@@ -74,11 +74,9 @@ namespace UnityEngine.UI
     }
 
     [RequireComponent(typeof(RectTransform))]
-    public abstract class HorizontalOrVerticalLayoutGroup : UIBehaviour
+    public class HorizontalLayoutGroup : UIBehaviour
     {
         public float spacing;
-
-        protected abstract bool vertical { get; }
 
         public void SetLayoutHorizontal()
         {
@@ -105,7 +103,7 @@ namespace UnityEngine.UI
                 float size = yAxis ? c.rect.height : c.rect.width;
                 float pivot = yAxis ? c.pivot.y : c.pivot.x;
                 float v;
-                if (yAxis == vertical)
+                if (!yAxis)
                 {
                     v = pos + dir * size * (yAxis ? 1 - pivot : pivot);
                     pos += dir * (size + spacing);
@@ -126,10 +124,5 @@ namespace UnityEngine.UI
                 c.localPosition = p;
             }
         }
-    }
-
-    public class HorizontalLayoutGroup : HorizontalOrVerticalLayoutGroup
-    {
-        protected override bool vertical => false;
     }
 }
