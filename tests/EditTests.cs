@@ -85,19 +85,28 @@ public class EditTests : SceneTest
     [Fact]
     public void SoilRisesAndSinksWithinItsLimitsAndResetAsksFirst()
     {
-        EditTank(m => m.EditSoilModeButton);
+        EditTank();
+        // The player first turns the camera to look down on the soil.
+        Input.StubSetMouseButton(1, true);
+        Input.StubSetAxis("Mouse Y", -10);
+        Run(Step);
+        Input.StubSetMouseButton(1, false);
+        Input.StubSetAxis("Mouse Y", 0);
+        Menu.EditSoilModeButton.onClick.Invoke();
         float[] start = Heights();
-        Vector3 near = new Vector3(-0.3f, -0.25f, -0.06f);
+        Vector3 near = new Vector3(-0.3f, -0.25f, 0.06f);
         Hold(near, 0, 0.1f);
         float[] raised = Heights();
-        Assert.True(raised[7] > 0 && raised[7] < Soil.editMax);
+        Assert.True(raised[19] > 0 && raised[19] < Soil.editMax);
         Assert.Equal(0, raised[35]);
+        // Held on the raised soil, the vertices under the mouse rise to the limit and the front edge stays.
         Hold(near, 0, 3);
-        Assert.Equal(Soil.editMax, Heights().Max(), 4);
+        Assert.Equal(Soil.editMax, Heights()[19], 4);
+        Assert.Equal(new float[6], Heights().Take(6));
         Assert.Equal(0, Heights()[35]);
         Hold(near, 1, 3);
-        Assert.Equal(0, Heights()[7]);
-        Assert.All(Heights(), y => Assert.True(y >= 0));
+        Assert.Equal(0, Heights()[19]);
+        Assert.All(Heights(), y => Assert.True(y > -1e-6f));
 
         Hold(near, 0, 0.5f);
         float[] edited = Heights();

@@ -1,4 +1,4 @@
-// Stand-in for Unity's colliders, Physics.Raycast (rays against collider world bounds, no dynamics),
+// Stand-in for Unity's colliders, Physics.Raycast (rays against box bounds and mesh triangles, no dynamics),
 // Rigidbody, CharacterController and the pinhole Camera.
 using System;
 using System.Linq;
@@ -25,6 +25,15 @@ namespace UnityEngine
                 return world;
             }
         }
+
+        // A ray that starts inside the box does not hit it.
+        internal virtual bool Cast(Ray ray, out float distance, out Vector3 normal)
+        {
+            Bounds b = bounds;
+            normal = Vector3.zero;
+            distance = 0;
+            return !b.Contains(ray.origin) && Physics.Intersect(ray, b, out distance, out normal);
+        }
     }
 
     public class BoxCollider : Collider
@@ -38,6 +47,29 @@ namespace UnityEngine
     {
         public Mesh sharedMesh;
         internal override Bounds LocalBounds => sharedMesh == null ? new Bounds() : sharedMesh.bounds;
+
+        // The nearest of the mesh's triangles in world space (Moller-Trumbore), edges included.
+        internal override bool Cast(Ray ray, out float distance, out Vector3 normal)
+        {
+            distance = float.PositiveInfinity;
+            normal = Vector3.zero;
+            Vector3[] v = sharedMesh == null ? new Vector3[0] : sharedMesh.vertices;
+            int[] t = sharedMesh == null ? new int[0] : sharedMesh.triangles;
+            for (int i = 0; i + 2 < t.Length; i += 3)
+            {
+                Vector3 a = transform.TransformPoint(v[t[i]]);
+                Vector3 e1 = transform.TransformPoint(v[t[i + 1]]) - a, e2 = transform.TransformPoint(v[t[i + 2]]) - a;
+                Vector3 p = Vector3.Cross(ray.direction, e2), s = ray.origin - a, q = Vector3.Cross(s, e1);
+                float det = Vector3.Dot(e1, p);
+                float u = Vector3.Dot(s, p) / det, w = Vector3.Dot(ray.direction, q) / det, d = Vector3.Dot(e2, q) / det;
+                if (MathF.Abs(det) > 1e-8f && u >= -1e-5f && w >= -1e-5f && u + w <= 1 + 1e-5f && d >= 0 && d < distance)
+                {
+                    distance = d;
+                    normal = Vector3.Cross(e1, e2).normalized;
+                }
+            }
+            return distance < float.PositiveInfinity;
+        }
     }
 
     public struct RaycastHit
@@ -64,8 +96,7 @@ namespace UnityEngine
                 {
                     continue;
                 }
-                Bounds b = c.bounds;
-                if (b.Contains(ray.origin) || !Intersect(ray, b, out float d, out Vector3 n) || d > best)
+                if (!c.Cast(ray, out float d, out Vector3 n) || d > best)
                 {
                     continue;
                 }
@@ -82,7 +113,7 @@ namespace UnityEngine
         }
 
         // Slab test; the normal is the face the ray enters through.
-        static bool Intersect(Ray ray, Bounds b, out float enter, out Vector3 normal)
+        internal static bool Intersect(Ray ray, Bounds b, out float enter, out Vector3 normal)
         {
             enter = float.NegativeInfinity;
             float exit = float.PositiveInfinity;
