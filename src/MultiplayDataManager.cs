@@ -210,7 +210,7 @@ public class MultiplayDataManager : NetworkBehaviour
     [ClientRpc]
     public void RemoveStateClientRpc(ulong clientId)
     {
-        if (IsServer == false)
+        if (IsServer == false || IsHost)
         {
             PlayerStates.Remove(clientId);
             if (PlayerGameIDs.ContainsKey(clientId))

@@ -125,7 +125,11 @@ public class SteamLobbyManager : MMSingleton<SteamLobbyManager>
         }
         if (!playerInfo.ContainsKey(clientId))
         {
-            return;
+            SteamLobbyPlayerInfo panel = Instantiate(singlePlayerBox, playerBox.transform).GetComponent<SteamLobbyPlayerInfo>();
+            panel.steamId = steamId;
+            panel.steamName = steamName;
+            playerInfo.Add(clientId, panel.gameObject);
+            lobbyMultiObjects.DisplayUpdate();
         }
     }
 

@@ -1,6 +1,7 @@
 /*
  * Keeps one persistent instance that runs Netcode over a two-player Steam lobby. StartHost creates
  * the lobby and JoinLobby enters another's lobby unless its host locked it with the private toggle;
+ * Steam's join request (an accepted invite or joining a friend's game) goes through JoinLobby;
  * entering either way starts Netcode (host for the owner, client otherwise), creates the
  * MultiplayDataManager from the prefab as LocalNetworkManager does and opens the lobby screen.
  * Members joining or leaving update SteamLobbyManager's entries; Leave ends it all.
@@ -30,6 +31,7 @@ public class SteamNetworkManager : MonoBehaviour
             SteamMatchmaking.OnLobbyEntered += OnLobbyEntered;
             SteamMatchmaking.OnLobbyMemberJoined += OnLobbyMemberJoined;
             SteamMatchmaking.OnLobbyMemberLeave += OnLobbyMemberLeave;
+            SteamFriends.OnGameLobbyJoinRequested += OnGameLobbyJoinRequested;
         }
         else
         {
@@ -44,6 +46,7 @@ public class SteamNetworkManager : MonoBehaviour
             SteamMatchmaking.OnLobbyEntered -= OnLobbyEntered;
             SteamMatchmaking.OnLobbyMemberJoined -= OnLobbyMemberJoined;
             SteamMatchmaking.OnLobbyMemberLeave -= OnLobbyMemberLeave;
+            SteamFriends.OnGameLobbyJoinRequested -= OnGameLobbyJoinRequested;
         }
     }
 
@@ -60,6 +63,11 @@ public class SteamNetworkManager : MonoBehaviour
             return;
         }
         lobby.Join();
+    }
+
+    private void OnGameLobbyJoinRequested(Lobby lobby, SteamId friend)
+    {
+        JoinLobby(lobby);
     }
 
     public void Leave()

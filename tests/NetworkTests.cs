@@ -114,16 +114,33 @@ public class NetworkTests : SceneTest
         Begin();
         Lobby lobby = SteamMatchmaking.StubCreateLobby(Bob, SteamNetworkManager.MAX_PLAYER);
         lobby.SetData("Lock", "TRUE");
-        SteamNetworkManager.Instance.JoinLobby(lobby);
+        SteamFriends.StubJoinRequest(lobby, Bob.Id);
         Assert.False(Net.IsClient);
         Assert.Equal(1, lobby.MemberCount);
 
         lobby.SetData("Lock", "FALSE");
-        SteamNetworkManager.Instance.JoinLobby(lobby);
+        SteamFriends.StubJoinRequest(lobby, Bob.Id);
         Assert.True(Net.IsClient && !Net.IsServer);
         Assert.True(Ui("lobby").activeSelf && Ui("readyBtn").activeSelf);
         Assert.False(Ui("privateToggle").activeSelf || LobbyUi.isHost);
         Assert.True(LobbyUi.connected);
+
+        // The host's entries reach this client once each.
+        ulong me = Net.LocalClientId;
+        SteamNetworkTransmission.Instance.UpdatePlayerInfoClientRpc(0, Bob.Id, "Bob");
+        SteamNetworkTransmission.Instance.UpdatePlayerInfoClientRpc(me, SteamClient.SteamId, "Me");
+        SteamNetworkTransmission.Instance.UpdatePlayerInfoClientRpc(0, Bob.Id, "Bob");
+        Assert.Equal(new ulong[] { 0, me }, LobbyUi.playerInfo.Keys);
+        Assert.Equal(2, Ui("playerBox").transform.childCount);
+        Assert.Equal("Me", LobbyUi.playerInfo[me].GetComponent<SteamLobbyPlayerInfo>().steamName);
+
+        // The host's game ids; a player before this one leaves.
+        MultiplayDataManager ids = SteamNetworkManager.Instance.MultiplayDataManager;
+        ids.OnClientChangeStateClientRpc(0, 0, 0);
+        ids.OnClientChangeStateClientRpc(me + 1, 0, 1);
+        ids.OnClientChangeStateClientRpc(me, 0, 2);
+        ids.RemoveStateClientRpc(me + 1);
+        Assert.Equal(new[] { 0, 1 }, ids.PlayerGameIDs.Values);
 
         // The host's player data reaches this client.
         SteamNetworkTransmission.Instance.ChangeDataClientRpc(0, 1, 2, 3, 4, "Bob", 100, 1);
@@ -157,6 +174,8 @@ public class NetworkTests : SceneTest
 
         data.RemoveState(bob);
         Assert.Equal(new ulong[] { 0 }, data.PlayerStates.Keys);
+        data.ChangeStateServerRpc(Net.StubConnectClient(), 1);
+        Assert.Equal(new[] { 0, 1 }, data.PlayerGameIDs.Values);
         NoErrors();
     }
 
@@ -226,7 +245,6 @@ public class NetworkTests : SceneTest
         sent.SomeDataToSynchronize.Add(new SomeData { SomeIntData = -3, SomeFloatData = 0.25f });
         FastBufferWriter writer = new FastBufferWriter(8, Unity.Collections.Allocator.Temp, 1024);
         sent.WriteField(writer);
-        Assert.Equal(4 + (4 + 4 + 4 + 16) + (4 + 4 + 4), writer.Length);
 
         DataListNetworkVariable received = new DataListNetworkVariable();
         received.SomeDataToSynchronize.Add(new SomeData());

@@ -1,7 +1,8 @@
 // Stand-in for Facepunch.Steamworks (Steamworks, Steamworks.Data): a local sign-in and platform in memory.
 // SteamClient.Init signs in the user named by STEAM_USER_NAME / STEAM_USER_ID (default "Player"); stats are kept in
 // memory (StoreStats keeps them across a sign-out); lobbies live in this process, and other members join and leave
-// them through the stand-in-only SteamMatchmaking.StubCreateLobby / StubMemberJoin / StubMemberLeave.
+// them through the stand-in-only SteamMatchmaking.StubCreateLobby / StubMemberJoin / StubMemberLeave; Steam asking
+// the game to join a lobby (an accepted invite, a friend's game) is the stand-in-only SteamFriends.StubJoinRequest.
 // StubRuntime.Reset signs out and clears stats, lobbies and event handlers.
 using System;
 using System.Collections.Generic;
@@ -145,6 +146,19 @@ namespace Steamworks
                 to[pair.Key] = pair.Value;
             }
         }
+    }
+
+    public static class SteamFriends
+    {
+        public static event Action<Lobby, SteamId> OnGameLobbyJoinRequested;
+
+        static SteamFriends()
+        {
+            StubRuntime.Resetting += () => OnGameLobbyJoinRequested = null;
+        }
+
+        // Stand-in only: the user accepts an invite to the lobby or joins the friend's game there.
+        public static void StubJoinRequest(Lobby lobby, SteamId friend) => OnGameLobbyJoinRequested?.Invoke(lobby, friend);
     }
 
     public enum RoomEnter
