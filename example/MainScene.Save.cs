@@ -18,5 +18,6 @@ public static partial class MainScene
         Make<Button>("Close", menu.DataSaveWindow.transform).onClick.AddListener(menu.CloseSaveWindow);
         Make<Button>("DeleteSave", setting.SettingWindow.transform).onClick.AddListener(game.OpenDeleteSaveWindow);
         Make<Button>("InventoryButton", canvas).onClick.AddListener(() => inventory.gameObject.SetActive(true));
+        Make<Button>("Close", inventory.transform).onClick.AddListener(() => inventory.gameObject.SetActive(false));
     }
 }

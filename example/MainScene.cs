@@ -26,6 +26,10 @@ public static partial class MainScene
         Managers();
         Ui();
         Network();
+        // The canvas's buttons play their sound: the list its inspector's UpdateAll fills.
+        ButtonAllSePlayer sounds = canvas.gameObject.AddComponent<ButtonAllSePlayer>();
+        Set(sounds, "rootObjects", new List<GameObject> { canvas.gameObject });
+        sounds.UpdateAll();
     }
 
     static Material Mat(string name) => new Material { name = name };
@@ -239,15 +243,25 @@ public static partial class MainScene
         product.imageButton.gameObject.AddComponent<Button>();
         product.levelObj.AddComponent<HorizontalLayoutGroup>();
         product.levelText.transform.SetParent(product.levelObj.transform, false);
+        foreach (GameObject mark in new[] { product.FullFishImage, product.TutorialImage1, product.TutorialImage2 })
+        {
+            mark.SetActive(false);
+        }
         Wire(Make<ShopManager>("Shop", canvas)).baseProductObj = product;
         product.transform.SetParent(Make("ProductList", canvas.Find("Shop")).transform, false);
         ShopButtons(ShopManager.Instance, product);
 
         InventoryObject entry = Wire(Make<InventoryObject>("InventoryEntry", canvas));
+        ClickCall.Add(entry.gameObject.AddComponent<Button>(), entry, nameof(InventoryObject.DisplayData));
+        entry.gameObject.SetActive(false);
         InventoryManager inventory = Make<InventoryManager>("Inventory", canvas);
         inventory.gameObject.SetActive(false);
         Wire(inventory).baseObj = entry;
         entry.transform.SetParent(Make("EntryList", inventory.transform).transform, false);
+        foreach (Component part in new Component[] { inventory.displayNameText, inventory.displaySellPriceText, inventory.SellButon, inventory.ChangeNameButton })
+        {
+            part.transform.SetParent(inventory.displayObject.transform, false);
+        }
 
         TutorialManager tutorial = Wire(Make<TutorialManager>("Tutorial", canvas));
         for (int flag = 0; flag <= 7; flag++)
@@ -262,8 +276,25 @@ public static partial class MainScene
             hint.SetActive(false);
             tutorial.tutorialObjects.Add(new TutorialObjectData { visibleObjects = { hint } });
         }
+        foreach (GameObject image in new[] { tutorial.menuTutorialImage1, tutorial.menuTutorialImage2, tutorial.shopTutorialImage1, tutorial.shopTutorialImage2 })
+        {
+            image.SetActive(false);
+        }
+        tutorial.shopTutorialImage1.transform.SetParent(ShopManager.Instance.menuObject.transform, false);
+        tutorial.shopTutorialImage2.transform.SetParent(ShopManager.Instance.menuObject.transform, false);
+        // Listed among a step's objects as hints of that step, so the tutorial's end hides them.
+        tutorial.tutorialObjects[5].visibleObjects.Add(tutorial.menuTutorialImage2);
+        tutorial.tutorialObjects[7].visibleObjects.Add(tutorial.shopTutorialImage2);
 
-        ScreenMenu menu = Wire(Make<ScreenMenu>("ScreenMenu", canvas), 3);
+        ScreenMenu menu = Make<ScreenMenu>("ScreenMenu", canvas);
+        // Each its own object (Wire would find one CustomSelectable for all four).
+        foreach (string name in new[] { "PointUi", "EditSoilModeButton2", "EditSoilResetButton2", "ResetObjectButtonParent" })
+        {
+            Set(menu, name, Make<CustomSelectable>(name, menu.transform));
+        }
+        Wire(menu, 3);
+        menu.EditSoilResetButton.transform.SetParent(menu.EditSoilResetButton2.transform, false);
+        menu.ResetObjectButton.transform.SetParent(menu.ResetObjectButtonParent.transform, false);
         menu.parent = canvas.GetComponent<CanvasGroup>();
         Make<Button>("BackPinP", menu.PinPTipsObj.transform).onClick.AddListener(menu.BackPinP);
         Make<Button>("EndPinP", menu.PinPTipsObj.transform).onClick.AddListener(menu.EndPinP);
@@ -271,7 +302,7 @@ public static partial class MainScene
         {
             s.SetValueWithoutNotify(1f);
         }
-        foreach (GameObject window in new[] { menu.FishNameWindow, menu.FishNameEditWindow, menu.FileNameEditWindow, menu.DataSaveWindow, menu.WallColorUI, menu.LightColorUI, menu.PointDPSObject, menu.EditMenuParent })
+        foreach (GameObject window in new[] { menu.FishNameWindow, menu.FishNameEditWindow, menu.FileNameEditWindow, menu.DataSaveWindow, menu.WallColorUI, menu.LightColorUI, menu.PointDPSObject, menu.EditMenuParent, menu.EditSoilResetButton2.gameObject, menu.ResetObjectButtonParent.gameObject })
         {
             window.SetActive(false);
         }

@@ -78,6 +78,8 @@ public class ComponentsTests : SceneTest
             nested.onClick.Invoke();
             Sound(played[1], "buy", Tracks.UI, 0.3f, 50);
             Sound(played[2], "se2", Tracks.UI, 0.3f, 50);
+            ScreenMenu.Instance.EditModeButton.onClick.Invoke();
+            Sound(played[3], "se2", Tracks.UI, 0.3f, 50);
             NoErrors();
         });
     }

@@ -220,7 +220,13 @@ public class EditTests : SceneTest
     [Fact]
     public void ResetObjectsWindowClearsAllObjectsOnlyFishOnlyOrNothing()
     {
-        EditTank(m => m.EditDeleteModeButton);
+        EditTank();
+        // The points display stays in every edit mode; each reset button shows in its own mode only.
+        foreach (Button mode in new[] { Menu.EditObjectModeButton, Menu.EditSoilModeButton, Menu.EditLightModeButton, Menu.EditDeleteModeButton })
+        {
+            mode.onClick.Invoke();
+            Assert.Equal((true, mode == Menu.EditSoilModeButton, mode == Menu.EditDeleteModeButton), (Menu.PointUi.gameObject.activeInHierarchy, Menu.EditSoilResetButton.gameObject.activeInHierarchy, Menu.ResetObjectButton.gameObject.activeInHierarchy));
+        }
         ObjectContainer objects = ObjectContainer.Instance;
         FishContainer fishes = FishContainer.Instance;
         void Reset(Func<ResetObjectMessageWindow, Button> choice)

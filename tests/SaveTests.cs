@@ -173,8 +173,8 @@ public class SaveTests : SceneTest
         StubRuntime.Step(Step);
         Assert.Equal(new[] { "Rock", "Treasure box" }, inventory.InventoryObjects.Select(o => o.nameText.text));
 
-        // An entry's button calls its DisplayData (the stand-in's events are not cloned with the entry).
-        inventory.InventoryObjects[1].DisplayData();
+        Assert.False(inventory.ChangeNameButton.gameObject.activeInHierarchy);
+        inventory.InventoryObjects[1].GetComponent<Button>().onClick.Invoke();
         Assert.True(inventory.displayObject.activeSelf);
         Assert.Equal("Treasure box", inventory.displayNameText.text);
         Assert.Equal("250", inventory.displaySellPriceText.text);
@@ -188,6 +188,8 @@ public class SaveTests : SceneTest
         Assert.Equal("Chest", ObjectContainer.Instance.aquariumObjects[1].GetName());
         Assert.Equal("Chest", inventory.InventoryObjects[1].nameText.text);
         Assert.Contains("Chest", Saved());
+        inventory.transform.Find("Close").GetComponent<Button>().onClick.Invoke();
+        Assert.False(inventory.gameObject.activeSelf);
         NoErrors();
     }
 

@@ -1,4 +1,5 @@
 using System.IO;
+using System.Linq;
 using System.Text.RegularExpressions;
 using MoreMountains.Tools;
 using UnityEngine;
@@ -22,6 +23,15 @@ public class SettingsTests : SceneTest
     static void Buy(int id) => Product(id).imageButton.GetComponent<Button>().onClick.Invoke();
     static void LevelUp(int id) => Product(id).BuyButton.onClick.Invoke();
     static Button Child(GameObject parent, string name) => parent.transform.Find(name).GetComponent<Button>();
+
+    // Opens the shop and says whether any hint image of the menu, the shop or its products is shown.
+    static bool AnyHintImage()
+    {
+        Menu.ShopModeButton.onClick.Invoke();
+        TutorialManager t = TutorialManager.Instance;
+        return new[] { t.menuTutorialImage1, t.menuTutorialImage2, t.shopTutorialImage1, t.shopTutorialImage2 }
+            .Concat(ShopManager.Instance.productObjects.SelectMany(p => new[] { p.TutorialImage1, p.TutorialImage2 })).Any(h => h.activeSelf);
+    }
 
     static SaveDataManager.AllSaveData Saved()
     {
@@ -89,10 +99,16 @@ public class SettingsTests : SceneTest
         Assert.True(Hint(6).activeSelf);
         Next(6);
         Assert.Equal(7, Flag);
+        Menu.ShopModeButton.onClick.Invoke();
+        Menu.FoodModeButton.onClick.Invoke();
+        Assert.True(TutorialManager.Instance.menuTutorialImage2.activeSelf);
         Next(7);
         Assert.Equal(100, Flag);
         Assert.All(TutorialManager.Instance.tutorialObjects, t => Assert.False(t.visibleObjects[0].activeSelf));
         Assert.Equal(100, Saved().aquariumSaveData.TutorialFlag);
+        Assert.False(AnyHintImage());
+        Restart();
+        Assert.False(AnyHintImage());
         NoErrors();
     }
 

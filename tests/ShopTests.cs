@@ -50,7 +50,7 @@ public class ShopTests : SceneTest
         ProductObject guppy = Product("Guppy");
         Assert.Equal(2, Shop.productObjects.Count);
         Assert.Equal(("20", false, "1", "1"), (gold.priceText.text, gold.LockImage.activeSelf, gold.levelText.text, gold.ptPer.text));
-        Assert.Equal(("200", true, false), (guppy.priceText.text, guppy.LockImage.activeSelf, guppy.levelObj.activeSelf));
+        Assert.Equal(("200", true, false, false), (guppy.priceText.text, guppy.LockImage.activeSelf, guppy.levelObj.activeSelf, guppy.FullFishImage.activeSelf));
         Assert.Equal("0/5", Shop.fishNumText.text);
 
         Buy("Guppy");
