@@ -323,10 +323,11 @@ public static partial class MainScene
 
     static void Managers()
     {
+        // The persistent ones are root objects, as DontDestroyOnLoad keeps a whole root.
+        Make<SaveDataManager>("SaveDataManager");
+        Make<SimpleSteamManager>("SimpleSteamManager");
+        Make<PlayerDataStore>("PlayerDataStore");
         Transform root = Make("Managers").transform;
-        Make<SaveDataManager>("SaveDataManager", root);
-        Make<SimpleSteamManager>("SimpleSteamManager", root);
-        Make<PlayerDataStore>("PlayerDataStore", root);
         SoundManager sound = Make<SoundManager>("SoundManager", root);
         for (int i = 0; i < 4; i++)
         {

@@ -1,10 +1,12 @@
+/*
+ * The edit hand: holds an object until a click on the soil places it, picks up, names and
+ * deletes what the mouse points at in Edit mode, and orbits and zooms the camera.
+ */
 using System;
 using MoreMountains.Tools;
 using UnityEngine;
 using UnityEngine.EventSystems;
 
-// The edit hand: holds an object until a click on the soil places it, picks up, names and
-// deletes what the mouse points at in Edit mode, and orbits and zooms the camera.
 public class CatchObj : MonoBehaviour
 {
     public GameObject catchingTarget;
@@ -24,10 +26,6 @@ public class CatchObj : MonoBehaviour
 
     void Start()
     {
-        if (cameraTarget == null)
-        {
-            cameraTarget = MMSingleton<ObjectContainer>.Instance.AquariumTF;
-        }
         baseDistance = Vector3.Distance(Camera.main.transform.position, cameraTarget.position);
     }
 

@@ -1,3 +1,7 @@
+/*
+ * The settings window: camera reverse, point display type, live mode, save name, language and
+ * resolution, applied as SaveDataManager's Load applies them; and picture-in-picture.
+ */
 using System.Collections.Generic;
 using MoreMountains.Tools;
 using UnityEngine;
@@ -5,8 +9,6 @@ using UnityEngine.Localization;
 using UnityEngine.Localization.Settings;
 using UnityEngine.UI;
 
-// The settings window: camera reverse, point display type, live mode, save name, language and
-// resolution, applied as SaveDataManager's Load applies them; and picture-in-picture.
 public class SettingUiManager : MMSingleton<SettingUiManager>
 {
     public GameObject SettingWindow;

@@ -93,6 +93,8 @@ public class EditTests : SceneTest
         Input.StubSetMouseButton(1, false);
         Input.StubSetAxis("Mouse Y", 0);
         Menu.EditSoilModeButton.onClick.Invoke();
+        TipsObjects tips = Find<TipsObjects>();
+        Assert.Equal(new[] { false, true, false, true }, new[] { tips.foodTips, tips.editTips, tips.objectTips, tips.soilTips }.Select(t => t[0].activeSelf));
         float[] start = Heights();
         Vector3 near = new Vector3(-0.3f, -0.25f, 0.06f);
         Hold(near, 0, 0.1f);

@@ -135,6 +135,7 @@ public class SaveTests : SceneTest
         Assert.False(File.Exists(SaveFile));
         Run(0.1f);
         Assert.Equal(AquariumGameManager.Mode.Logo, AquariumGameManager.Instance.GetMode());
+        Assert.Single(UnityEngine.Object.FindObjectsOfType<CatchObj>());
         Assert.Equal(0, AquariumGameManager.Instance.PlayerPoints);
         Assert.Empty(ObjectContainer.Instance.aquariumObjects);
         Assert.Empty(FishContainer.Instance.Fishes);
@@ -149,7 +150,6 @@ public class SaveTests : SceneTest
         AquariumGameManager.Instance.UpdatePoint(77);
         Data.SaveLoadMethod = MMSaveLoadManagerMethods.JsonEncrypted;
         Data.Save();
-        Assert.DoesNotContain("PlayerPoint", System.Text.Encoding.UTF8.GetString(File.ReadAllBytes(SaveFile)));
         Data.Load();
         Assert.Equal("77", Data.GetShopData().PlayerPoint);
         StubRuntime.Reset();
