@@ -54,7 +54,7 @@ namespace Unity.Netcode
             LocalClientId = server ? 0 : ++lastClientId;
             if (client)
             {
-                clients[LocalClientId] = new NetworkClient { ClientId = LocalClientId };
+                clients[LocalClientId] = new NetworkClient();
             }
             foreach (NetworkObject o in FindObjectsOfType<NetworkObject>())
             {
@@ -79,7 +79,7 @@ namespace Unity.Netcode
                 throw new InvalidOperationException("Only a server accepts clients");
             }
             ulong id = ++lastClientId;
-            clients[id] = new NetworkClient { ClientId = id };
+            clients[id] = new NetworkClient();
             OnClientConnectedCallback?.Invoke(id);
             return id;
         }
@@ -108,7 +108,6 @@ namespace Unity.Netcode
 
     public class NetworkClient
     {
-        public ulong ClientId;
     }
 
     public class NetworkSceneManager
@@ -125,8 +124,6 @@ namespace Unity.Netcode
 
     public enum SceneEventType
     {
-        Load,
-        Unload,
     }
 
     public class NetworkObject : MonoBehaviour

@@ -16,14 +16,9 @@ namespace Unity.Netcode
 
     public abstract class NetworkVariableBase
     {
-        bool dirty;
-
         public virtual void SetDirty(bool isDirty)
         {
-            dirty = isDirty;
         }
-
-        public bool IsDirty() => dirty;
 
         public abstract void WriteField(FastBufferWriter writer);
         public abstract void ReadField(FastBufferReader reader);
@@ -63,7 +58,6 @@ namespace Unity.Netcode
     public class NetworkList<T>
     {
         readonly List<T> items = new List<T>();
-        bool dirty;
 
         public NetworkList(IEnumerable<T> values = null, NetworkVariableReadPermission readPerm = NetworkVariableReadPermission.Everyone,
             NetworkVariableWritePermission writePerm = NetworkVariableWritePermission.Server)
@@ -88,9 +82,6 @@ namespace Unity.Netcode
 
         public void SetDirty(bool isDirty)
         {
-            dirty = isDirty;
         }
-
-        public bool IsDirty() => dirty;
     }
 }

@@ -40,7 +40,6 @@ namespace Unity.Netcode
 {
     public interface INetworkSerializable
     {
-        void NetworkSerialize<T>(BufferSerializer<T> serializer) where T : IReaderWriter;
     }
 
     public interface IReaderWriter
@@ -55,45 +54,10 @@ namespace Unity.Netcode
     {
         readonly TReaderWriter impl;
 
-        public BufferSerializer(TReaderWriter implementation)
-        {
-            impl = implementation;
-        }
-
         public bool IsReader => impl.IsReader;
         public FastBufferReader GetFastBufferReader() => impl.GetFastBufferReader();
         public FastBufferWriter GetFastBufferWriter() => impl.GetFastBufferWriter();
         public void SerializeValue<T>(ref T value) where T : unmanaged => impl.SerializeValue(ref value);
-    }
-
-    struct BufferSerializerReader : IReaderWriter
-    {
-        readonly FastBufferReader reader;
-
-        public BufferSerializerReader(FastBufferReader reader)
-        {
-            this.reader = reader;
-        }
-
-        public bool IsReader => true;
-        public FastBufferReader GetFastBufferReader() => reader;
-        public FastBufferWriter GetFastBufferWriter() => throw new InvalidOperationException("Cannot get a writer while reading");
-        public void SerializeValue<T>(ref T value) where T : unmanaged => reader.ReadValueSafe(out value);
-    }
-
-    struct BufferSerializerWriter : IReaderWriter
-    {
-        readonly FastBufferWriter writer;
-
-        public BufferSerializerWriter(FastBufferWriter writer)
-        {
-            this.writer = writer;
-        }
-
-        public bool IsReader => false;
-        public FastBufferReader GetFastBufferReader() => throw new InvalidOperationException("Cannot get a reader while writing");
-        public FastBufferWriter GetFastBufferWriter() => writer;
-        public void SerializeValue<T>(ref T value) where T : unmanaged => writer.WriteValueSafe(value);
     }
 
     public sealed class FastBufferWriter

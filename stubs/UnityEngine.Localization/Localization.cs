@@ -137,7 +137,6 @@ namespace UnityEngine.Localization.Tables
 {
     public class StringTableEntry
     {
-        public string Key;
         public string Value;
     }
 
@@ -149,7 +148,7 @@ namespace UnityEngine.Localization.Tables
 
         public StringTableEntry AddEntry(string key, string localized)
         {
-            return entries[key] = new StringTableEntry { Key = key, Value = localized };
+            return entries[key] = new StringTableEntry { Value = localized };
         }
 
         public StringTableEntry GetEntry(string key)

@@ -182,7 +182,7 @@ namespace UnityEngine.UI
 
     public class Slider : Selectable
     {
-        public enum Direction { LeftToRight, RightToLeft, BottomToTop, TopToBottom }
+        public enum Direction { LeftToRight, BottomToTop }
 
         [Serializable]
         public class SliderEvent : UnityEvent<float> { }

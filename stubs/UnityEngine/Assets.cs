@@ -147,9 +147,8 @@ namespace UnityEngine
     public class Sprite : Object
     {
         public Texture2D texture { get; private set; }
-        public Rect rect { get; private set; }
 
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) => new Sprite { texture = texture, rect = rect };
+        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) => new Sprite { texture = texture };
     }
 
     public class Material : Object
@@ -227,7 +226,6 @@ namespace UnityEngine
 
     public class Renderer : Component
     {
-        public bool enabled = true;
         public uint renderingLayerMask = 1;
         public Material[] sharedMaterials = new Material[0];
         [NonSerialized] bool instanced;
@@ -294,10 +292,8 @@ namespace UnityEngine
 
     public class Animator : Behaviour
     {
-        public readonly Dictionary<string, int> Integers = new Dictionary<string, int>();
-        public readonly List<string> Triggers = new List<string>();
-        public void SetInteger(string name, int value) { Integers[name] = value; }
-        public void SetTrigger(string name) { Triggers.Add(name); }
+        public void SetInteger(string name, int value) { }
+        public void SetTrigger(string name) { }
     }
 
     public class ScriptableObject : Object

@@ -25,7 +25,6 @@ namespace UnityEngine
     {
         public string fileName;
         public string menuName;
-        public int order;
     }
 
     [AttributeUsage(AttributeTargets.Class)]
@@ -44,12 +43,10 @@ namespace UnityEngine
         public Type m_Type0;
         public Type m_Type1;
         public RequireComponent(Type t) { m_Type0 = t; }
-        public RequireComponent(Type t, Type t1) { m_Type0 = t; m_Type1 = t1; }
     }
 
     public enum KeyCode
     {
-        None = 0,
         Return = 13,
         Space = 32,
         C = 99,

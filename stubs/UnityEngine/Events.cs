@@ -12,7 +12,6 @@ namespace UnityEngine.Events
     {
         [NonSerialized] List<UnityAction> calls = new List<UnityAction>();
         public void AddListener(UnityAction call) { (calls ??= new List<UnityAction>()).Add(call); }
-        public void RemoveListener(UnityAction call) { calls?.Remove(call); }
         public void RemoveAllListeners() { calls?.Clear(); }
 
         public void Invoke()
@@ -29,7 +28,6 @@ namespace UnityEngine.Events
     {
         [NonSerialized] List<UnityAction<T0>> calls = new List<UnityAction<T0>>();
         public void AddListener(UnityAction<T0> call) { (calls ??= new List<UnityAction<T0>>()).Add(call); }
-        public void RemoveListener(UnityAction<T0> call) { calls?.Remove(call); }
         public void RemoveAllListeners() { calls?.Clear(); }
 
         public void Invoke(T0 arg)

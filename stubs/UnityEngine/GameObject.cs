@@ -16,8 +16,6 @@ namespace UnityEngine
         public int layer;
         public string tag = "Untagged";
 
-        public GameObject() : this("New Game Object") { }
-
         public GameObject(string name, params Type[] types)
         {
             this.name = name;
@@ -30,14 +28,6 @@ namespace UnityEngine
             }
         }
 
-        internal GameObject(string name, Transform transform)
-        {
-            this.name = name;
-            tf = transform;
-            Attach(tf);
-            StubRuntime.Register(this);
-        }
-
         void Attach(Component c)
         {
             c.go = this;
@@ -48,7 +38,6 @@ namespace UnityEngine
         public GameObject gameObject => this;
         public bool activeSelf => active;
         public bool activeInHierarchy => active && !isPrefab && !destroyed && (tf.parent == null || tf.parent.gameObject.activeInHierarchy);
-        public bool CompareTag(string t) => tag == t;
 
         internal void SetActiveRaw(bool value) { active = value; }
 
@@ -100,7 +89,6 @@ namespace UnityEngine
         public T[] GetComponents<T>() => tf.GetComponents<T>();
         public T GetComponentInChildren<T>(bool includeInactive = false) => tf.GetComponentInChildren<T>(includeInactive);
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) => tf.GetComponentsInChildren<T>(includeInactive);
-        public T GetComponentInParent<T>() => tf.GetComponentInParent<T>();
         public bool TryGetComponent<T>(out T component) => tf.TryGetComponent(out component);
 
         public static GameObject Find(string name) => StubRuntime.SceneObjects().FirstOrDefault(g => g.activeInHierarchy && g.name == name);
@@ -202,40 +190,8 @@ namespace UnityEngine
         public WaitForSeconds(float seconds) { this.seconds = seconds; }
     }
 
-    public sealed class WaitForSecondsRealtime : YieldInstruction
-    {
-        internal readonly float seconds;
-        public WaitForSecondsRealtime(float seconds) { this.seconds = seconds; }
-    }
-
     public sealed class WaitForEndOfFrame : YieldInstruction
     {
-    }
-
-    public sealed class WaitForFixedUpdate : YieldInstruction
-    {
-    }
-
-    public abstract class CustomYieldInstruction : IEnumerator
-    {
-        public abstract bool keepWaiting { get; }
-        public object Current => null;
-        public bool MoveNext() => keepWaiting;
-        public void Reset() { }
-    }
-
-    public sealed class WaitUntil : CustomYieldInstruction
-    {
-        readonly Func<bool> predicate;
-        public WaitUntil(Func<bool> predicate) { this.predicate = predicate; }
-        public override bool keepWaiting => !predicate();
-    }
-
-    public sealed class WaitWhile : CustomYieldInstruction
-    {
-        readonly Func<bool> predicate;
-        public WaitWhile(Func<bool> predicate) { this.predicate = predicate; }
-        public override bool keepWaiting => predicate();
     }
 
     public sealed class Coroutine : YieldInstruction
@@ -268,11 +224,6 @@ namespace UnityEngine
             return co;
         }
 
-        public Coroutine StartCoroutine(string methodName)
-        {
-            return StartCoroutine((IEnumerator)StubRuntime.FindMethod(GetType(), methodName).Invoke(this, null));
-        }
-
         public void StopCoroutine(Coroutine co)
         {
             if (co != null)
@@ -282,31 +233,12 @@ namespace UnityEngine
             }
         }
 
-        public void StopCoroutine(IEnumerator routine)
-        {
-            foreach (Coroutine co in coroutines.Where(c => c.stack.Contains(routine)).ToList())
-            {
-                StopCoroutine(co);
-            }
-        }
-
         public void StopAllCoroutines()
         {
             foreach (Coroutine co in coroutines.ToList())
             {
                 StopCoroutine(co);
             }
-        }
-
-        public void Invoke(string methodName, float time)
-        {
-            StartCoroutine(InvokeLater(methodName, time));
-        }
-
-        IEnumerator InvokeLater(string methodName, float time)
-        {
-            yield return new WaitForSeconds(time);
-            StubRuntime.FindMethod(GetType(), methodName).Invoke(this, null);
         }
     }
 }

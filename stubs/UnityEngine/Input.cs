@@ -85,15 +85,13 @@ namespace UnityEngine
 
     public enum CursorMode
     {
-        Auto = 0,
-        ForceSoftware = 1
+        Auto = 0
     }
 
     public enum CursorLockMode
     {
         None = 0,
-        Locked = 1,
-        Confined = 2
+        Locked = 1
     }
 
     public static class Cursor
@@ -101,7 +99,6 @@ namespace UnityEngine
         public static Texture2D texture { get; private set; }
         public static Vector2 hotspot { get; private set; }
         public static CursorLockMode lockState;
-        public static bool visible = true;
 
         public static void SetCursor(Texture2D tex, Vector2 hot, CursorMode mode)
         {
@@ -112,9 +109,6 @@ namespace UnityEngine
 
     public enum FullScreenMode
     {
-        ExclusiveFullScreen = 0,
-        FullScreenWindow = 1,
-        MaximizedWindow = 2,
         Windowed = 3
     }
 
@@ -141,13 +135,8 @@ namespace UnityEngine
 
     public enum RuntimePlatform
     {
-        OSXPlayer = 1,
         IPhonePlayer = 8,
-        WindowsPlayer = 2,
-        OSXEditor = 0,
-        WindowsEditor = 7,
-        LinuxPlayer = 13,
-        LinuxEditor = 16
+        LinuxPlayer = 13
     }
 
     public static class Application

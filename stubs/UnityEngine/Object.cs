@@ -29,7 +29,6 @@ namespace UnityEngine
         public override string ToString() => objectName + " (" + GetType().Name + ")";
 
         public static void Destroy(Object obj) => StubRuntime.Destroy(obj, 0f);
-        public static void Destroy(Object obj, float t) => StubRuntime.Destroy(obj, t);
 
         public static void DontDestroyOnLoad(Object obj)
         {
@@ -69,17 +68,6 @@ namespace UnityEngine
         }
 
         public static T Instantiate<T>(T original) where T : Object => Instantiate(original, null, true);
-
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object => Instantiate(original, position, rotation, null);
-
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object
-        {
-            return Clone(original, go =>
-            {
-                go.transform.SetParent(parent, false);
-                go.transform.SetPositionAndRotation(position, rotation);
-            });
-        }
 
         public static T Instantiate<T>(T original, Transform parent) where T : Object => Instantiate(original, parent, false);
 

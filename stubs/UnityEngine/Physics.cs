@@ -107,11 +107,6 @@ namespace UnityEngine
             return found;
         }
 
-        public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hit, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)
-        {
-            return Raycast(new Ray(origin, direction), out hit, maxDistance, layerMask);
-        }
-
         // Slab test; the normal is the face the ray enters through.
         internal static bool Intersect(Ray ray, Bounds b, out float enter, out Vector3 normal)
         {
@@ -149,7 +144,6 @@ namespace UnityEngine
 
     public enum ForceMode
     {
-        Force = 0,
         Impulse = 1
     }
 

@@ -19,7 +19,6 @@ namespace UnityEngine
         static string pendingScene;
 
         public static int Frame { get; private set; }
-        public static string ActiveScene { get; private set; } = "";
         public static readonly List<Exception> Errors = new List<Exception>();
         public static event Action Resetting;
 
@@ -262,9 +261,6 @@ namespace UnityEngine
                     case WaitForSeconds w:
                         co.waitUntil = Time.time + w.seconds;
                         break;
-                    case WaitForSecondsRealtime w:
-                        co.waitUntil = Time.time + w.seconds;
-                        break;
                     case WaitForEndOfFrame _:
                         co.endOfFrame = true;
                         break;
@@ -372,7 +368,6 @@ namespace UnityEngine
             {
                 DestroyNow(go);
             }
-            ActiveScene = name;
             int before = objects.Count;
             Suspend();
             try

@@ -4,7 +4,7 @@ namespace MoreMountains.Tools
 {
     public static class MMInput
     {
-        public enum ButtonStates { Off, ButtonDown, ButtonPressed, ButtonUp }
+        public enum ButtonStates { Off, ButtonDown, ButtonPressed }
 
         public class IMButton
         {
