@@ -53,12 +53,15 @@ namespace UnityEngine
         {
             distance = float.PositiveInfinity;
             normal = Vector3.zero;
-            Vector3[] v = sharedMesh == null ? new Vector3[0] : sharedMesh.vertices;
-            int[] t = sharedMesh == null ? new int[0] : sharedMesh.triangles;
+            if (sharedMesh == null)
+            {
+                return false;
+            }
+            Vector3[] v = Array.ConvertAll(sharedMesh.vertices, transform.TransformPoint);
+            int[] t = sharedMesh.triangles;
             for (int i = 0; i + 2 < t.Length; i += 3)
             {
-                Vector3 a = transform.TransformPoint(v[t[i]]);
-                Vector3 e1 = transform.TransformPoint(v[t[i + 1]]) - a, e2 = transform.TransformPoint(v[t[i + 2]]) - a;
+                Vector3 a = v[t[i]], e1 = v[t[i + 1]] - a, e2 = v[t[i + 2]] - a;
                 Vector3 p = Vector3.Cross(ray.direction, e2), s = ray.origin - a, q = Vector3.Cross(s, e1);
                 float det = Vector3.Dot(e1, p);
                 float u = Vector3.Dot(s, p) / det, w = Vector3.Dot(ray.direction, q) / det, d = Vector3.Dot(e2, q) / det;
