@@ -47,6 +47,17 @@ public class EditTests : SceneTest
         Run(Step);
     }
 
+    // A right drag along one mouse axis for a frame.
+    static void Drag(string axis, float value)
+    {
+        Input.StubSetMouseButton(1, true);
+        Input.StubSetAxis(axis, value);
+        Run(Step);
+        Input.StubSetMouseButton(1, false);
+        Input.StubSetAxis(axis, 0);
+        Run(Step);
+    }
+
     static uint Outline(Component c) => c.GetComponentInChildren<Renderer>().renderingLayerMask;
 
     static T Window<T>() where T : Component => UnityEngine.Object.FindObjectsOfType<T>().Single(w => w.gameObject.activeSelf);
@@ -87,11 +98,7 @@ public class EditTests : SceneTest
     {
         EditTank();
         // The player first turns the camera to look down on the soil.
-        Input.StubSetMouseButton(1, true);
-        Input.StubSetAxis("Mouse Y", -10);
-        Run(Step);
-        Input.StubSetMouseButton(1, false);
-        Input.StubSetAxis("Mouse Y", 0);
+        Drag("Mouse Y", -10);
         Menu.EditSoilModeButton.onClick.Invoke();
         TipsObjects tips = Find<TipsObjects>();
         Assert.Equal(new[] { false, true, false, true }, new[] { tips.foodTips, tips.editTips, tips.objectTips, tips.soilTips }.Select(t => t[0].activeSelf));
@@ -186,23 +193,18 @@ public class EditTests : SceneTest
     {
         (AquariumObject rock, _, _) = EditTank();
         Transform cam = Camera.main.transform;
-        float Drag(string axis)
+        float Moved(string axis)
         {
             Vector3 before = cam.position;
-            Input.StubSetMouseButton(1, true);
-            Input.StubSetAxis(axis, 1);
-            Run(Step);
-            Input.StubSetMouseButton(1, false);
-            Input.StubSetAxis(axis, 0);
-            Run(Step);
+            Drag(axis, 1);
             return axis == "Mouse X" ? cam.position.x - before.x : cam.position.y - before.y;
         }
-        float x = Drag("Mouse X"), y = Drag("Mouse Y");
+        float x = Moved("Mouse X"), y = Moved("Mouse Y");
         Assert.True(x != 0 && y != 0);
         Assert.Equal(1.2f, cam.position.magnitude, 4);
         SaveDataManager.Instance.SetCameraXReverse(true);
         SaveDataManager.Instance.SetCameraYReverse(true);
-        Assert.True(Math.Sign(Drag("Mouse X")) == -Math.Sign(x) && Math.Sign(Drag("Mouse Y")) == -Math.Sign(y));
+        Assert.True(Math.Sign(Moved("Mouse X")) == -Math.Sign(x) && Math.Sign(Moved("Mouse Y")) == -Math.Sign(y));
 
         Input.StubSetScroll(new Vector2(0, 1));
         Run(Step);
