@@ -29,6 +29,7 @@ public class CustomSelectable : Selectable, IPointerClickHandler, ISubmitHandler
     public float longTapTime = 2f;
     private float time;
     private bool isDown;
+    private bool longTapped;
 
     [SerializeField]
     private ButtonClickedEvent m_OnPointerEnter = new();
@@ -47,6 +48,7 @@ public class CustomSelectable : Selectable, IPointerClickHandler, ISubmitHandler
             {
                 Debug.Log("Long Tap");
                 isDown = false;
+                longTapped = true;
                 m_OnPointerLongTap?.Invoke();
             }
             
@@ -105,7 +107,7 @@ public class CustomSelectable : Selectable, IPointerClickHandler, ISubmitHandler
         if (eventData.button != PointerEventData.InputButton.Left)
             return;
 
-        if (!IsActive() || !IsInteractable())
+        if (!IsActive() || !IsInteractable() || longTapped)
             return;
 
         Press();
@@ -192,6 +194,7 @@ public class CustomSelectable : Selectable, IPointerClickHandler, ISubmitHandler
             return;
 
         isDown = true;
+        longTapped = false;
         time = 0f;
         m_OnPointerDown?.Invoke();
     }

@@ -664,6 +664,7 @@ public class Fish : MonoBehaviour
 
                     if (data.motionDatas[i].Priority && UnityEngine.Random.Range(0f, 100f) <= data.motionDatas[i].Rate)
                     {
+                        SetMotion((MotionState)data.motionDatas[i].Motion, data.motionDatas[i].Time);
                         return true;
                     }
                 }

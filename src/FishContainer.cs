@@ -221,6 +221,7 @@ public class FishContainer : MMSingleton<FishContainer>
             float dist = Vector3.Distance(Fishes[i].transform.position, pos);
             if (min > dist && dist > 0)
             {
+                min = dist;
                 num = i;
             }
         }

@@ -35,6 +35,7 @@ public class MultiplayDataManager : NetworkBehaviour
                 reader.ReadValueSafe(out spinnerId);
                 reader.ReadValueSafe(out animId);
                 reader.ReadValueSafe(out accessoryId);
+                reader.ReadValueSafe(out PlayerName);
                 reader.ReadValueSafe(out Point);
                 reader.ReadValueSafe(out Rank);
             }
@@ -46,6 +47,7 @@ public class MultiplayDataManager : NetworkBehaviour
                 writer.WriteValueSafe(spinnerId);
                 writer.WriteValueSafe(animId);
                 writer.WriteValueSafe(accessoryId);
+                writer.WriteValueSafe(PlayerName);
                 writer.WriteValueSafe(Point);
                 writer.WriteValueSafe(Rank);
             }
@@ -196,6 +198,15 @@ public class MultiplayDataManager : NetworkBehaviour
     public void RemoveState(ulong clientId)
     {
         PlayerStates.Remove(clientId);
+        if (IsServer && PlayerGameIDs.Remove(clientId))
+        {
+            int count = 0;
+            var list = PlayerGameIDs.Keys.ToList();
+            for (int i = 0; i < list.Count; i++)
+            {
+                PlayerGameIDs[list[i]] = count++;
+            }
+        }
         if (MMSingleton<SteamLobbyManager>.Instance.lobbyMultiObjects != null)
         {
             MMSingleton<SteamLobbyManager>.Instance.lobbyMultiObjects.DisplayUpdate();
@@ -210,7 +221,7 @@ public class MultiplayDataManager : NetworkBehaviour
     [ClientRpc]
     public void RemoveStateClientRpc(ulong clientId)
     {
-        if (IsServer == false || IsHost)
+        if (IsServer == false)
         {
             PlayerStates.Remove(clientId);
             if (PlayerGameIDs.ContainsKey(clientId))
@@ -334,13 +345,6 @@ public class MultiplayDataManager : NetworkBehaviour
             PlayerStates[clientId] = stateIdx;
         }
 
-        int count = 0;
-        var list = PlayerGameIDs.Keys.ToList();
-        for (int i = 0; i < list.Count; i++)
-        {
-            PlayerGameIDs[list[i]] = count++;
-        }
-
         if (PlayerGameIDs.ContainsKey(0) == false)
         {
             PlayerGameIDs.Add(0, 0);
@@ -350,6 +354,13 @@ public class MultiplayDataManager : NetworkBehaviour
         if (PlayerGameIDs.ContainsKey(clientId) == false)
         {
             PlayerGameIDs.Add(clientId, id);
+        }
+
+        int count = 0;
+        var list = PlayerGameIDs.Keys.ToList();
+        for (int i = 0; i < list.Count; i++)
+        {
+            PlayerGameIDs[list[i]] = count++;
         }
 
         if (MMSingleton<SteamLobbyManager>.Instance.lobbyMultiObjects != null)

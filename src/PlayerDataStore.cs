@@ -97,8 +97,7 @@ public class PlayerDataStore : MMPersistentSingleton<PlayerDataStore>
 
         int newRank = -1;
         // Example: with [(100,5),(80,3)], adding (80,4) stops at index 1 and is inserted there.
-        // Adding an equal (80,3) finds no worse entry and is appended, so newRank stays -1, and
-        // that -1 is what gets returned.
+        // Adding an equal (80,3) finds no worse entry and is appended, so it gets the last index.
         for(int ite = 0; ite < MyRanking.Count; ite++)
         {
             if (MyRanking[ite].Item1 < point)
@@ -117,6 +116,7 @@ public class PlayerDataStore : MMPersistentSingleton<PlayerDataStore>
         }
         if (newRank == -1)
         {
+            newRank = MyRanking.Count;
             MyRanking.Add((point, combo));
         }
         else

@@ -65,6 +65,7 @@ public class ProductObject : MonoBehaviour
         nameText.text = data.Name;
         image.sprite = data.sprite;
         BuyButton.gameObject.SetActive(true);
+        FullFishImage.SetActive(false);
 
         BigInteger pt = AquariumGameManager.Instance.PlayerPoints;
 

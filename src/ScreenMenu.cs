@@ -680,6 +680,8 @@ public class ScreenMenu : MMSingleton<ScreenMenu>
         var texture = new Texture2D(_camera.pixelWidth, _camera.pixelHeight, TextureFormat.RGB24, false);
         texture.ReadPixels(new Rect(0, 0, texture.width, texture.height), 0, 0);
         texture.Apply();
+        RenderTexture.active = null;
+        Destroy(rt);
 
         // PNG 形式でバイナリに変換
         var bytes = texture.EncodeToPNG();

@@ -1,6 +1,6 @@
 /*
  * Saves a PNG of the main camera's view, without the UI canvas, when F12 is pressed. Start creates
- * a Gallery folder under the application data path if it is missing. The coroutine hides the
+ * a Gallery folder under the persistent data path if it is missing. The coroutine hides the
  * canvas and waits for the end of the frame. It then renders the camera into an offscreen texture
  * of the configured size, reads it back, writes a time-stamped file and re-enables the canvas.
  */
@@ -23,7 +23,7 @@ public class ScreenshotHandler : MonoBehaviour
 
     void Start()
     {
-        galleryPath = Path.Combine(Application.dataPath, "Gallery"); 
+        galleryPath = Path.Combine(Application.persistentDataPath, "Gallery"); 
         if (!Directory.Exists(galleryPath))
         {
             Directory.CreateDirectory(galleryPath);
@@ -59,14 +59,20 @@ public class ScreenshotHandler : MonoBehaviour
 
         Destroy(renderTexture);
         byte[] bytes = screenshot.EncodeToPNG();
+        Destroy(screenshot);
         // Names have one-second resolution, so two captures within the same second write to the
         // same file.
         string filename = "screenshot_" + DateTime.Now.ToString("yyyy-MM-dd_HH-mm-ss") + ".png";
         string fullPath = Path.Combine(galleryPath, filename);
-        File.WriteAllBytes(fullPath, bytes);
-        Debug.Log("Screenshot taken: " + fullPath);
-
-        uiCanvas.enabled = true;
-        isTakingScreenshot = false;
+        try
+        {
+            File.WriteAllBytes(fullPath, bytes);
+            Debug.Log("Screenshot taken: " + fullPath);
+        }
+        finally
+        {
+            uiCanvas.enabled = true;
+            isTakingScreenshot = false;
+        }
     }
 }

@@ -111,7 +111,7 @@ public class SpinnerFish : Fish
 
         if (t >= rotation_Interval)
         {
-            int r = UnityEngine.Random.Range(0, 7);
+            int r = UnityEngine.Random.Range(0, 8);
 
             if (r == 0)
             {

@@ -322,7 +322,7 @@ public class ComponentsTests : SceneTest
         Input.StubSetMouseButton(0, false);
         StubRuntime.Step(Step);
         Click(new Vector3(1520, 320));
-        Assert.Equal(new[] { "enter", "down", "long", "up", "click", "down", "up", "click" }, events);
+        Assert.Equal(new[] { "enter", "down", "long", "up", "down", "up", "click" }, events);
 
         events.Clear();
         EventSystem.current.SetSelectedGameObject(button.gameObject);

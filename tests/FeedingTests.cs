@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Reflection;
 using MoreMountains.Tools;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -46,6 +47,19 @@ public class FeedingTests : SceneTest
         Assert.Equal("6(6)", Game.pointUI.text);
         Run(1.1f);
         Assert.Empty(UnityEngine.Object.FindObjectsOfType<PointGetUi>());
+        NoErrors();
+    }
+
+    [Fact]
+    public void APriorityMotionThatPassesItsRateStartsItsPose()
+    {
+        StartToFood();
+        RealTimeLightingManager.Instance.DebugFlag = true;
+        RealTimeLightingManager.Instance.DebugHour = 22;
+        Fish fish = FishContainer.Instance.GenerateObject(1, "", "");
+        fish.data.motionDatas = new List<FishData.MotionData> { new FishData.MotionData { Motion = (int)Fish.MotionState.pose, Time = 5, Rate = 100, Pattern = (int)Fish.MotionPattern.Night, Priority = true } };
+        Run(4.5f);
+        Assert.Equal(Fish.MotionState.pose, typeof(Fish).GetField("motionState", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(fish));
         NoErrors();
     }
 

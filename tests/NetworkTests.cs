@@ -134,11 +134,12 @@ public class NetworkTests : SceneTest
         Assert.Equal(2, Ui("playerBox").transform.childCount);
         Assert.Equal("Me", LobbyUi.playerInfo[me].GetComponent<SteamLobbyPlayerInfo>().steamName);
 
-        // The host's game ids; a player before this one leaves.
+        // The host's game ids, in the order its players changed state; then the last player leaves.
         MultiplayDataManager ids = SteamNetworkManager.Instance.MultiplayDataManager;
+        ids.OnClientChangeStateClientRpc(me + 1, 0, 2);
         ids.OnClientChangeStateClientRpc(0, 0, 0);
-        ids.OnClientChangeStateClientRpc(me + 1, 0, 1);
-        ids.OnClientChangeStateClientRpc(me, 0, 2);
+        ids.OnClientChangeStateClientRpc(me, 0, 1);
+        Assert.Equal(new[] { 0, 1, 2 }, ids.PlayerGameIDs.Values);
         ids.RemoveStateClientRpc(me + 1);
         Assert.Equal(new[] { 0, 1 }, ids.PlayerGameIDs.Values);
 
@@ -174,7 +175,15 @@ public class NetworkTests : SceneTest
 
         data.RemoveState(bob);
         Assert.Equal(new ulong[] { 0 }, data.PlayerStates.Keys);
+        ulong carol = Net.StubConnectClient();
+        data.ChangeStateServerRpc(carol, 1);
+        Assert.Equal(new[] { 0, 1 }, data.PlayerGameIDs.Values);
+
+        // A dedicated server drops a leaving player's id as well.
+        Net.Shutdown();
+        Net.StartServer();
         data.ChangeStateServerRpc(Net.StubConnectClient(), 1);
+        data.RemoveState(carol);
         Assert.Equal(new[] { 0, 1 }, data.PlayerGameIDs.Values);
         NoErrors();
     }

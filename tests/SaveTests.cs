@@ -88,6 +88,15 @@ public class SaveTests : SceneTest
         AssertTank("Bubbles", 0.1f, 2, 0.5f);
         Assert.False(Menu.DataSaveWindow.activeSelf);
         Assert.Equal(AquariumGameManager.Mode.Food, AquariumGameManager.Instance.GetMode());
+
+        // The tenth slot, the last one the window lists.
+        Data.SetCurrentDataToTemporary(9);
+        Data.SetCurrentDataToTemporaryCustomName(9, "Deep");
+        Tank("Nemo", -0.1f, 1, 1f);
+        Data.GetCurrentDataToTemporary(9);
+        Run(0.1f);
+        AssertTank("Bubbles", 0.1f, 2, 0.5f);
+        Assert.Equal("Deep", Data.GetCurrentDataToTemporaryCustomName(9));
         NoErrors();
     }
 
@@ -159,6 +168,12 @@ public class SaveTests : SceneTest
         Run(0.1f);
         Assert.True(Data.firstBoot);
         Assert.Equal(0, AquariumGameManager.Instance.PlayerPoints);
+
+        // With no file at all, a save name set before anything else is written.
+        File.Delete(SaveFile);
+        Data.Load();
+        Data.SetSaveName("Nemo");
+        Assert.Contains("\"SaveName\":\"Nemo\"", Saved());
         NoErrors();
     }
 
@@ -200,7 +215,7 @@ public class SaveTests : SceneTest
         PlayerDataStore store = PlayerDataStore.Instance;
         store.AddCoin(5);
         store.AddCoin(3);
-        store.AddRanking(100, 2);
+        Assert.Equal(0, store.AddRanking(100, 2).Item2);
         Assert.Equal(0, store.AddRanking(150, 1).Item2);
         Assert.Equal(1, store.AddRanking(100, 5).Item2);
         store.AddCollect(4);

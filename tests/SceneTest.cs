@@ -17,7 +17,7 @@ public abstract class SceneTest : IDisposable
         StubRuntime.Reset();
         // Fish start at random places: the same ones every run.
         UnityEngine.Random.InitState(8);
-        Application.StubSetPaths(Path.Combine(Folder, "persistent"), Path.Combine(Folder, "data"));
+        Application.StubSetPaths(Path.Combine(Folder, "persistent"));
         MainScene.Register();
     }
 

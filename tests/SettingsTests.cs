@@ -269,8 +269,18 @@ public class SettingsTests : SceneTest
         StartToFood();
         CanvasProbe probe = new GameObject("Probe").AddComponent<CanvasProbe>();
         probe.canvas = Find<ScreenshotHandler>().uiCanvas;
+        string gallery = Path.Combine(Application.persistentDataPath, "Gallery");
+        // A capture that cannot be written shows its error and leaves the next one free.
+        Directory.Delete(gallery);
         Press(KeyCode.F12);
-        string[] files = Directory.GetFiles(Path.Combine(Application.dataPath, "Gallery"));
+        Assert.IsType<DirectoryNotFoundException>(Assert.Single(StubRuntime.Errors));
+        Assert.True(probe.canvas.enabled);
+        StubRuntime.Errors.Clear();
+        Directory.CreateDirectory(gallery);
+        probe.hidden = false;
+
+        Press(KeyCode.F12);
+        string[] files = Directory.GetFiles(gallery);
         Assert.Single(files);
         Assert.Matches(new Regex(@"screenshot_\d{4}-\d\d-\d\d_\d\d-\d\d-\d\d\.png$"), files[0]);
         Texture2D image = new Texture2D(2, 2);

@@ -1,6 +1,6 @@
 // Stand-in for Unity Netcode for GameObjects (Unity.Netcode) serialization and Unity.Collections: FastBufferWriter and
-// FastBufferReader really write and read bytes (unmanaged values as their memory, FixedString64Bytes as a length and UTF-8);
-// BufferSerializer hands INetworkSerializable structs the reader or the writer.
+// FastBufferReader really write and read bytes (unmanaged values as their memory, strings and FixedString64Bytes as a
+// length and UTF-8); BufferSerializer hands INetworkSerializable structs the reader or the writer.
 using System;
 using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;
@@ -98,6 +98,13 @@ namespace Unity.Netcode
             WriteValueSafe((ushort)text.Length);
             Write(text);
         }
+
+        public void WriteValueSafe(string s)
+        {
+            byte[] text = Encoding.UTF8.GetBytes(s ?? "");
+            WriteValueSafe(text.Length);
+            Write(text);
+        }
     }
 
     public sealed class FastBufferReader
@@ -131,6 +138,12 @@ namespace Unity.Netcode
         {
             ReadValueSafe(out ushort length);
             value = new FixedString64Bytes(Encoding.UTF8.GetString(Read(length)));
+        }
+
+        public void ReadValueSafe(out string s)
+        {
+            ReadValueSafe(out int length);
+            s = Encoding.UTF8.GetString(Read(length));
         }
     }
 }

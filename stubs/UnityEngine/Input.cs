@@ -142,7 +142,6 @@ namespace UnityEngine
     public static class Application
     {
         static string persistent = Path.Combine(Path.GetTempPath(), "aquarium-stub", "persistent");
-        static string data = Path.Combine(Path.GetTempPath(), "aquarium-stub", "data");
 
         public static string persistentDataPath
         {
@@ -153,16 +152,14 @@ namespace UnityEngine
             }
         }
 
-        public static string dataPath => data;
         public static RuntimePlatform platform => RuntimePlatform.LinuxPlayer;
         public static int targetFrameRate = -1;
         public static string OpenedURL { get; private set; }
         public static bool QuitRequested { get; private set; }
 
-        public static void StubSetPaths(string persistentPath, string dataFolder)
+        public static void StubSetPaths(string persistentPath)
         {
             persistent = persistentPath;
-            data = dataFolder;
         }
 
         public static void OpenURL(string url) { OpenedURL = url; }

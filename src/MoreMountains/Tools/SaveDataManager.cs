@@ -187,7 +187,7 @@ namespace MoreMountains.Tools
 
 
             DateTime dt = System.DateTime.Now;
-            saveData.dateStr = dt.ToString();
+            GetData().dateStr = dt.ToString();
 
             // The object is turned into JSON first and then handed over as a string, so the chosen
             // method stores a string. Load must therefore ask for typeof(string).
@@ -428,7 +428,7 @@ namespace MoreMountains.Tools
         /// </summary>
         public void SetSaveName(string name)
         {
-            if (saveData != null &&
+            if (GetData() != null &&
                 saveData.settingSaveData != null &&
                 saveData.settingSaveData.settingData != null)
             {
@@ -636,7 +636,7 @@ namespace MoreMountains.Tools
         }
         public void SetCurrentDataToTemporaryCustomName(int id, string name)
         {
-            if (id < 9)
+            if (id < 10)
             {
                 LoadAquariumData().SetTemporaryDataCustomName(id, name);
                 Save();
@@ -644,7 +644,7 @@ namespace MoreMountains.Tools
         }
         public string GetCurrentDataToTemporaryCustomName(int id)
         {
-            if (id < 9)
+            if (id < 10)
             {
                 return LoadAquariumData().GetTemporaryDataCustomName(id);
             }
@@ -657,7 +657,7 @@ namespace MoreMountains.Tools
         /// </summary>
         public void GetCurrentDataToTemporary(int id)
         {
-            if (id < 9)
+            if (id < 10)
             {
                 LoadAquariumData().GetTemporaryData(id);
                 AquariumGameManager.Instance.Load();
