@@ -1,6 +1,6 @@
 // Stand-in for Unity Netcode for GameObjects (Unity.Netcode) serialization and Unity.Collections: FastBufferWriter and
 // FastBufferReader really write and read bytes (unmanaged values as their memory, strings and FixedString64Bytes as a
-// length and UTF-8); BufferSerializer hands INetworkSerializable structs the reader or the writer.
+// length and UTF-8, the same for both); BufferSerializer hands INetworkSerializable structs the reader or the writer.
 using System;
 using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;
@@ -92,12 +92,7 @@ namespace Unity.Netcode
 
         public void WriteValueSafe<T>(in T value) where T : unmanaged => Write(MemoryMarshal.AsBytes(new ReadOnlySpan<T>(in value)));
 
-        public void WriteValueSafe(in FixedString64Bytes value)
-        {
-            byte[] text = Encoding.UTF8.GetBytes(value.ToString());
-            WriteValueSafe((ushort)text.Length);
-            Write(text);
-        }
+        public void WriteValueSafe(in FixedString64Bytes value) => WriteValueSafe(value.ToString());
 
         public void WriteValueSafe(string s)
         {
@@ -136,8 +131,8 @@ namespace Unity.Netcode
 
         public void ReadValueSafe(out FixedString64Bytes value)
         {
-            ReadValueSafe(out ushort length);
-            value = new FixedString64Bytes(Encoding.UTF8.GetString(Read(length)));
+            ReadValueSafe(out string s);
+            value = new FixedString64Bytes(s);
         }
 
         public void ReadValueSafe(out string s)
