@@ -176,7 +176,7 @@ public class Fish : MonoBehaviour
         UpdateWalls();
         UpdateObstruct();
         UpdateMove();
-        TimeS();
+        UpdateMotionState();
         machoAnim.SetInteger("Pose", (int)motionState);
     }
 
@@ -327,7 +327,7 @@ public class Fish : MonoBehaviour
         accel += (avgPos - colPos) * data.cohesionWeight;
     }
 
-    protected virtual void TimeS()
+    protected virtual void UpdateMotionState()
     {
         if (SpMotion)
         {
@@ -357,32 +357,32 @@ public class Fish : MonoBehaviour
             int ra = UnityEngine.Random.Range(0, 7);
             if (ra == 0)
             {
-                StartCoroutine(test(-transform.up, -transform.right));
+                StartCoroutine(ApplyTorque(-transform.up, -transform.right));
                 motionState = MotionState.Swim;
             }
             else if (ra == 1)
             {
-                StartCoroutine(test(-transform.up, transform.right));
+                StartCoroutine(ApplyTorque(-transform.up, transform.right));
                 motionState = MotionState.Swim;
             }
             else if (ra == 2)
             {
-                StartCoroutine(test(transform.up, -transform.right));
+                StartCoroutine(ApplyTorque(transform.up, -transform.right));
                 motionState = MotionState.Swim;
             }
             else if (ra == 3)
             {
-                StartCoroutine(test(transform.up, transform.right));
+                StartCoroutine(ApplyTorque(transform.up, transform.right));
                 motionState = MotionState.Swim;
             }
             else if (ra == 4)
             {
-                StartCoroutine(test(transform.right));
+                StartCoroutine(ApplyTorque(transform.right));
                 motionState = MotionState.Swim;
             }
             else if (ra == 5)
             {
-                StartCoroutine(test(-transform.right));
+                StartCoroutine(ApplyTorque(-transform.right));
                 motionState = MotionState.Swim;
             }
             else if (ra == 6)
@@ -408,7 +408,7 @@ public class Fish : MonoBehaviour
         }
     }
 
-    protected IEnumerator test(Vector3 v1, Vector3 v2 = new Vector3())
+    protected IEnumerator ApplyTorque(Vector3 v1, Vector3 v2 = new Vector3())
     {
         float t = 0;
         while (t < torqueTime)

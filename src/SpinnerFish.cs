@@ -58,7 +58,7 @@ public class SpinnerFish : Fish
 
         UpdateMove();
 
-        TimeS();
+        UpdateMotionState();
 
         EditOutline();
     }
@@ -92,7 +92,7 @@ public class SpinnerFish : Fish
         preAccel = Vector3.zero;
     }
 
-    protected override void TimeS()
+    protected override void UpdateMotionState()
     {
         if (targetClickerObject != null)
         {
@@ -116,27 +116,27 @@ public class SpinnerFish : Fish
             if (r == 0)
             {
                 spin.SpinPower = 1600f;
-                StartCoroutine(test(-transform.up, -transform.right));
+                StartCoroutine(ApplyTorque(-transform.up, -transform.right));
                 motionState = MotionState.Swim;
             }
             else if (r == 1)
             {
                 spin.SpinPower = 1600f;
-                StartCoroutine(test(-transform.up, transform.right));
+                StartCoroutine(ApplyTorque(-transform.up, transform.right));
                 motionState = MotionState.Swim;
 
             }
             else if (r == 2)
             {
                 spin.SpinPower = 1600f;
-                StartCoroutine(test(transform.up, -transform.right));
+                StartCoroutine(ApplyTorque(transform.up, -transform.right));
                 motionState = MotionState.Swim;
 
             }
             else if (r == 3)
             {
                 spin.SpinPower = 1600f;
-                StartCoroutine(test(transform.up, transform.right));
+                StartCoroutine(ApplyTorque(transform.up, transform.right));
                 motionState = MotionState.Swim;
 
             }
@@ -144,14 +144,14 @@ public class SpinnerFish : Fish
             else if (r == 4)
             {
                 spin.SpinPower = 1600f;
-                StartCoroutine(torque2(-transform.up, transform.right));
+                StartCoroutine(ApplyStrongTorque(-transform.up, transform.right));
                 motionState = MotionState.Swim;
             }
             else if (r == 5)
             {
                 spin.SpinPower = 1600f;
 
-                StartCoroutine(torque2(-transform.up, -transform.right));
+                StartCoroutine(ApplyStrongTorque(-transform.up, -transform.right));
                 motionState = MotionState.Swim;
             }
 
@@ -170,7 +170,7 @@ public class SpinnerFish : Fish
         }
     }
 
-    protected IEnumerator torque2(Vector3 v1, Vector3 v2 = default(Vector3))
+    protected IEnumerator ApplyStrongTorque(Vector3 v1, Vector3 v2 = default(Vector3))
     {
         float t = 0;
 
