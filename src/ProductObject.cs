@@ -26,14 +26,12 @@ public class ProductObject : MonoBehaviour
 
     public void DisplayData()
     {
-        var manager = ShopManager.Instance;
-        manager.DisplayProductData(this);
+        ShopManager.Instance.DisplayProductData(this);
     }
 
     public void LevelUp()
     {
-        var manager = ShopManager.Instance;
-        manager.LevelUpProductData(this);
+        ShopManager.Instance.LevelUpProductData(this);
     }
 
     public void SetObject()
@@ -71,13 +69,13 @@ public class ProductObject : MonoBehaviour
 
         if (data.Category == 2)
         {
-            var fishlDl = MMPersistentSingleton<SaveDataManager>.Instance.GetShopData();
-            FishLevelData fishlD = fishlDl.FishLevelDataList.GetData(data.ContentId);
+            var shopSaveData = MMPersistentSingleton<SaveDataManager>.Instance.GetShopData();
+            FishLevelData fishLevelData = shopSaveData.FishLevelDataList.GetData(data.ContentId);
 
             int level = -1;
-            if (fishlD != null)
+            if (fishLevelData != null)
             {
-                level = fishlD.Level;
+                level = fishLevelData.Level;
             }
 
             //未所持
@@ -88,10 +86,10 @@ public class ProductObject : MonoBehaviour
                 levelObj.SetActive(false);
                 ptPerObj.SetActive(false);
                 LevelUpIcon.SetActive(false);
-                BigInteger loc = BigInteger.Parse(data.Price);
-                priceText.text = loc.ToSiPrefixString();
+                BigInteger price = BigInteger.Parse(data.Price);
+                priceText.text = price.ToSiPrefixString();
                 Color color = Color.white;
-                if (pt < loc)
+                if (pt < price)
                 {
                     ColorUtility.TryParseHtmlString("#7d2021", out color);
                     BuyButton.interactable = false;
@@ -107,12 +105,12 @@ public class ProductObject : MonoBehaviour
             else if (level < 9)
             {
                 //現在のレベルを取得してレベルアップ(最大まで)
-                BigInteger loc = BigInteger.Parse(data.Price);
+                BigInteger price = BigInteger.Parse(data.Price);
                 int calcValue = (int)(MathF.Pow(data.CalcValue * (level + 2), data.CalcPow) * 100.0f);
-                BigInteger anoloc = loc * calcValue;
-                anoloc /= 100;
-                loc += anoloc;
-                priceText.text = loc.ToSiPrefixString();
+                BigInteger addPrice = price * calcValue;
+                addPrice /= 100;
+                price += addPrice;
+                priceText.text = price.ToSiPrefixString();
                 imageButton.GetComponent<Button>().interactable = true;
                 LockImage.SetActive(false);
                 levelText.text = (level + 1).ToString();
@@ -120,7 +118,7 @@ public class ProductObject : MonoBehaviour
                 ptPerObj.SetActive(true);
                 LevelUpIcon.SetActive(true);
                 Color color = Color.white;
-                if (pt < loc)
+                if (pt < price)
                 {
                     BuyButton.interactable = false;
                     ColorUtility.TryParseHtmlString("#7d2021", out color);
@@ -135,8 +133,8 @@ public class ProductObject : MonoBehaviour
                 FishData fishData = MMPersistentSingleton<FishDatas>.Instance.Datas.Find(a => (a.Id == data.ContentId));
                 int calcValue2 = (int)(Mathf.Pow(((level + 1) * fishData.CalcValue), fishData.CalcPow) * 1000f);
                 BigInteger basePower = BigInteger.Parse(fishData.AutoPower);
-                BigInteger bpO100 = (basePower * calcValue2) / 1000;
-                BigInteger perPower = (level + 1) == 1 ? basePower : (basePower + bpO100);
+                BigInteger addPower = (basePower * calcValue2) / 1000;
+                BigInteger perPower = (level + 1) == 1 ? basePower : (basePower + addPower);
                 ptPer.text = perPower.ToSiPrefixString();
             }
             else
@@ -151,8 +149,8 @@ public class ProductObject : MonoBehaviour
                 FishData fishData = MMPersistentSingleton<FishDatas>.Instance.Datas.Find(a => (a.Id == data.ContentId));
                 int calcValue2 = (int)(Mathf.Pow(((level + 1) * fishData.CalcValue), fishData.CalcPow) * 100f);
                 BigInteger basePower = BigInteger.Parse(fishData.AutoPower);
-                BigInteger bpO100 = (basePower * calcValue2) / 100;
-                BigInteger perPower = (level + 1) == 1 ? basePower : (basePower + bpO100);
+                BigInteger addPower = (basePower * calcValue2) / 100;
+                BigInteger perPower = (level + 1) == 1 ? basePower : (basePower + addPower);
                 ptPer.text = perPower.ToSiPrefixString();
             }
 
@@ -168,8 +166,8 @@ public class ProductObject : MonoBehaviour
             levelObj.SetActive(false);
             ptPerObj.SetActive(false);
             //所持しているなら購入ボタン非表示に
-            var pd = MMPersistentSingleton<SaveDataManager>.Instance.GetShopData();
-            if (pd.ShopProductGetDataList.GetData(Id) != null)
+            var shopSaveData = MMPersistentSingleton<SaveDataManager>.Instance.GetShopData();
+            if (shopSaveData.ShopProductGetDataList.GetData(Id) != null)
             {
                 BuyButton.gameObject.SetActive(false);
                 imageButton.GetComponent<Button>().interactable = true;
