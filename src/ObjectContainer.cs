@@ -45,11 +45,9 @@ public class ObjectContainer : MMSingleton<ObjectContainer>
 
     public AquariumObject GenerateObject(int id, string guid, string name)
     {
-        AquariumObjData AquariumObjData = MMPersistentSingleton<AquariumObjectDatas>.Instance.GetData(id);
+        AquariumObjData data = MMPersistentSingleton<AquariumObjectDatas>.Instance.GetData(id);
 
-        var otherObj = GenerateObject(AquariumObjData, AquariumArea, guid, name);
-
-        return otherObj;
+        return GenerateObject(data, AquariumArea, guid, name);
     }
 
     public AquariumObject GenerateObject(AquariumObjData data, Transform parent, string guid,

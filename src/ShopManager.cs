@@ -510,9 +510,9 @@ public class ShopManager : MMSingleton<ShopManager>
         List<ShopData> shopdatas = MMPersistentSingleton<ShopDatas>.Instance.shopDatas;
         if (shopsavedata.ShopProductGetDataList != null)
         {
-            int num = shopsavedata.ShopProductGetDataList.shopProductGetDatas.Sum(_ =>
+            int num = shopsavedata.ShopProductGetDataList.shopProductGetDatas.Sum(product =>
             {
-                ShopData result = shopdatas.Find(__ => { return __.Id == _.productId; });
+                ShopData result = shopdatas.Find(a => { return a.Id == product.productId; });
                 if (result.Category == category && result.Type == type)
                 {
                     return 1;
@@ -570,9 +570,9 @@ public class ShopManager : MMSingleton<ShopManager>
             }
             if (shopsavedata.ShopProductGetDataList != null)
             {
-                int num = shopsavedata.ShopProductGetDataList.shopProductGetDatas.Sum(_ =>
+                int num = shopsavedata.ShopProductGetDataList.shopProductGetDatas.Sum(product =>
                 {
-                    ShopData result = shopdatas.Find(__ => { return __.Id == _.productId; });
+                    ShopData result = shopdatas.Find(a => { return a.Id == product.productId; });
                     if (result.Category == category && result.Type == type)
                     {
                         return 1;
