@@ -197,10 +197,7 @@ public class SteamLobbyManager : MMSingleton<SteamLobbyManager>
         foreach (var playerData in playerInfo)
         {
             var item = playerData.Value.GetComponent<SteamLobbyPlayerInfo>();
-            ulong item1 = playerData.Key;
-            ulong item2 = item.steamId;
-            string item3 = item.steamName;
-            SteamNetworkTransmission.Instance.UpdatePlayerInfoClientRpc(item1, item2, item3);
+            SteamNetworkTransmission.Instance.UpdatePlayerInfoClientRpc(playerData.Key, item.steamId, item.steamName);
         }
     }
 
@@ -233,7 +230,7 @@ public class SteamLobbyManager : MMSingleton<SteamLobbyManager>
         if (!NetworkManager.Singleton.IsServer)
         {
             SteamNetworkTransmission.Instance.AddToDicServerRpc(
-                (ulong)Steamworks.SteamClient.SteamId,
+                Steamworks.SteamClient.SteamId,
                 SaveDataManager.Instance.GetSaveNameOrSteamName(),
                 NetworkManager.Singleton.LocalClientId
             );
@@ -259,14 +256,11 @@ public class SteamLobbyManager : MMSingleton<SteamLobbyManager>
                 clientId = System.Linq.Enumerable.First(NetworkManager.Singleton.ConnectedClients, (a) => a.Key != NetworkManager.Singleton.LocalClientId).Key;
             }
 
-            string mName = member.Name;
-            ulong sID = member.Id;
-
             if (!playerInfo.ContainsKey(clientId))
             {
                 SteamLobbyPlayerInfo panel = Instantiate(singlePlayerBox, playerBox.transform).GetComponent<SteamLobbyPlayerInfo>();
-                panel.steamId = sID;
-                panel.steamName = mName;
+                panel.steamId = member.Id;
+                panel.steamName = member.Name;
                 playerInfo.Add(clientId, panel.gameObject);
             }
         }

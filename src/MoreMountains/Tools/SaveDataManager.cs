@@ -203,7 +203,7 @@ namespace MoreMountains.Tools
             string stringData = (string)MMSaveLoadManager.Load(typeof(string), FileName + SaveFileExtension, FolderName);
             if (stringData != null)
             {
-                saveData = JsonUtility.FromJson<AllSaveData>((string)stringData);
+                saveData = JsonUtility.FromJson<AllSaveData>(stringData);
             }
             else
             {
