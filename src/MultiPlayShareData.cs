@@ -348,27 +348,27 @@ public class MultiPlayShareData : NetworkBehaviour
 
     public void AddPoint(int point , int combo,int goldfishId,ulong clientId)
     {
-        float nP = 1;
+        float comboRate = 1;
         if (combo < 10)
         {
-           nP = 1f;
+           comboRate = 1f;
         }else if (combo < 20)
         {
-            nP = 1.5f;
+            comboRate = 1.5f;
         }
         else if (combo < 30)
         {
-            nP = 2f;
+            comboRate = 2f;
         }else if(combo < 40)
         {
-            nP = 2.5f;
+            comboRate = 2.5f;
         }
         else
         {
-            nP = 3f;
+            comboRate = 3f;
 
         }
-        point = Mathf.FloorToInt(point * nP);
+        point = Mathf.FloorToInt(point * comboRate);
 
         if (pointDataList.pointDatas.Exists(a => a.clientId == clientId))
         {
