@@ -121,22 +121,22 @@ public class SteamNetworkManager : MonoBehaviour
         {
             lobbyManager.ConnectedAsClient();
         }
-        RefleshMembers();
+        RefreshMembers();
     }
 
     private void OnLobbyMemberJoined(Lobby lobby, Friend friend)
     {
-        RefleshMembers();
+        RefreshMembers();
     }
 
     private void NetworkManager_OnClientConnectedCallback(ulong id)
     {
-        RefleshMembers();
+        RefreshMembers();
     }
 
     // A client sends its entry to the host. The host lists the members once each has connected,
     // since RefleshPlayerToDic pairs the other member with the other connected client.
-    private void RefleshMembers()
+    private void RefreshMembers()
     {
         NetworkManager networkManager = NetworkManager.Singleton;
         if (!networkManager.IsServer || currentLobby.Value.MemberCount <= networkManager.ConnectedClients.Count)
