@@ -11,7 +11,7 @@ using Xunit;
 using Object = UnityEngine.Object;
 using Tracks = MoreMountains.Tools.MMSoundManager.MMSoundManagerTracks;
 
-// Jobs 18 (sound), 20 (dialogs) and 22 (small components).
+// Sound, dialogs and the small components.
 public class ComponentsTests : SceneTest
 {
     readonly List<(string Clip, MMSoundManagerPlayOptions Options)> played = new List<(string, MMSoundManagerPlayOptions)>();

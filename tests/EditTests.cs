@@ -5,7 +5,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// Jobs 7-10: editing objects, the soil, deleting and the colours, through the Edit menu.
+// Editing objects, the soil, deleting and the colours, through the Edit menu.
 public class EditTests : SceneTest
 {
     static ScreenMenu Menu => ScreenMenu.Instance;
@@ -154,7 +154,7 @@ public class EditTests : SceneTest
     {
         EditTank();
         Assert.False(Menu.EditLightModeButton.interactable);
-        // What the shop's light colour upgrade and its wall 2 purchase call (job 6).
+        // What the shop's light colour upgrade and its wall 2 purchase call.
         SaveDataManager.Instance.SetPossibleLight(1);
         Assert.True(Menu.EditLightModeButton.interactable);
         Menu.EditLightModeButton.onClick.Invoke();

@@ -8,7 +8,7 @@ using UnityEngine.UI;
 using Xunit;
 using Mode = AquariumGameManager.Mode;
 
-// Jobs 14-17: tutorial, settings, day and night, screenshot.
+// Tutorial, settings, day and night, screenshot.
 public class SettingsTests : SceneTest
 {
     static ScreenMenu Menu => ScreenMenu.Instance;
